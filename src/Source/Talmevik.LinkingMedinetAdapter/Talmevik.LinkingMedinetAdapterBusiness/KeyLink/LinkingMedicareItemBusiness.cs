@@ -1,0 +1,40 @@
+using Talmevik.LinkingMedinetAdapterContracts.BusinessContracts;
+using Talmevik.LinkingMedinetAdapterContracts.Common;
+using Talmevik.LinkingMedinetAdapterContracts.DataContracts;
+using System;
+using System.Collections.Generic;
+
+namespace Talmevik.LinkingMedinetAdapterBusiness
+{
+    public class LinkingMedicareItemBusiness : ILinkingMedicareItemBusiness
+    {
+        public IList<ILinkingMedicareItemView> GetPracnetMedicareItemViews()
+        {
+            List<ILinkingMedicareItemView> itemViews = new List<ILinkingMedicareItemView>();
+            try
+            {
+                // Get Pracnet items item
+                var pracnetQuery = "Select * from PracnetMedicareItemViewForMedi";
+
+                var reader = DatabaseConnectionManagement.PracnetDatabaseHelper.ExecDataReader(pracnetQuery);
+                while (reader.Read())
+                {
+                    var row = reader;
+                    var itemView = new LinkingMedicareItemViewDto
+                    {
+                        ItemNum = row["ItemNum"] == null ? null : row["ItemNum"].ToString(),
+                        Description = row["Description"] == null ? null : row["Description"].ToString()
+                    };
+                    itemViews.Add(itemView);
+                }
+                reader.Close();
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+
+            return itemViews;
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System;
+using System.Data.SqlClient;
+
+using Talmevik.LinkingMedinetAdapterCore;
+
+namespace Talmevik.LinkingMedinetAdapterBusiness {
+    public class LinkingBusinessLayerHelper {
+
+        public static void UpdateLinkingRecordDatabase(bool fromPracnet, string updatePatientStoreName, DatabaseHelper pracnetDatabaseHelper, DatabaseHelper medinetDatabaseHelper, SqlParameter[] paramObjs, SqlParameter patientUrNoOut)
+        {
+            if (pracnetDatabaseHelper == null)
+            {
+                throw new Exception("Unable to connect Pracnet database.");
+            }
+            if (medinetDatabaseHelper == null)
+            {
+                throw new Exception("Unable to connect Medinet database.");
+            }
+            if (paramObjs == null || paramObjs.Length == 0)
+            {
+                throw new Exception("Parameters can not be null or empty.");
+            }
+
+
+            if (fromPracnet)
+            {
+                medinetDatabaseHelper.ExecNonQueryProc(updatePatientStoreName, paramObjs);
+            }
+            else
+            {
+                pracnetDatabaseHelper.ExecNonQueryProc(updatePatientStoreName, paramObjs);
+            }
+        }
+    }
+}
