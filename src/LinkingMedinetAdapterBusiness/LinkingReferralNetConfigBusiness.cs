@@ -9,7 +9,6 @@ using Talmevik.LinkingMedinetAdapterUtils;
 using Talmevik.LinkingMedinetAdapterCore.Domains;
 using Talmevik.LinkingMedinetAdapterCore.Domains.Medinet;
 using Talmevik.LinkingMedinetAdapterCore.Domains.Pracnet;
-using System.Data.Entity;
 
 namespace Talmevik.LinkingMedinetAdapterBusiness
 {

@@ -7,7 +7,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
     using System.Linq;
     using Talmevik.Common.Utils;
     using Talmevik.LinkingMedinetAdapterContracts.BusinessContracts;
-    using Talmevik.LinkingMedinetAdapterContracts.Common.DatabaseConnectionManagement;
+    using Talmevik.LinkingMedinetAdapterContracts.Common;
     using Talmevik.LinkingMedinetAdapterContracts.DataContracts;
 
     /// <summary>

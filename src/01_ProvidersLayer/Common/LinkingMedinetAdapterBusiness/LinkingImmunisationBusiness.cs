@@ -5,7 +5,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
     using System.Data.SqlClient;
     using System.Linq;
     using Talmevik.LinkingMedinetAdapterContracts.BusinessContracts;
-    using Talmevik.LinkingMedinetAdapterContracts.Common.DatabaseConnectionManagement;
+    using Talmevik.LinkingMedinetAdapterContracts.Common;
     using Talmevik.LinkingMedinetAdapterContracts.DataContracts;
     using Talmevik.LinkingMedinetAdapterCore.Domains.MedinetClinic;
     using Talmevik.LinkingMedinetAdapterCore.Domains.Pracnet;

@@ -4,7 +4,6 @@ using System.Linq;
 using Talmevik.Common.Utils;
 using Talmevik.LinkingMedinetAdapterContracts.BusinessContracts;
 using Talmevik.LinkingMedinetAdapterContracts.Common;
-using Talmevik.LinkingMedinetAdapterContracts.CrudHelpers;
 using Talmevik.LinkingMedinetAdapterContracts.DataContracts;
 using Talmevik.LinkingMedinetAdapterUtils;
 

@@ -3,7 +3,6 @@ using System.Data.SqlClient;
 using Talmevik.Common.Utils;
 using Talmevik.LinkingMedinetAdapterContracts.BusinessContracts;
 using Talmevik.LinkingMedinetAdapterContracts.Common;
-using Talmevik.LinkingMedinetAdapterContracts.CrudHelpers;
 using Talmevik.LinkingMedinetAdapterContracts.DataContracts;
 using Talmevik.LinkingMedinetAdapterUtils;
 

@@ -314,7 +314,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             {                
                 throw ex;
             }       
-            return false;
+            return true;
         }
 
         public bool UpdateDoctorStaffInfo(ILinkingDoctorStaff doctorStaff)

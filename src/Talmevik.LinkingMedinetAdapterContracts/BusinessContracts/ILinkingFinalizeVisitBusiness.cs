@@ -1,0 +1,9 @@
+using System;
+
+namespace Talmevik.LinkingMedinetAdapterContracts.BusinessContracts
+{
+    public interface ILinkingFinalizeVisitBusiness
+    {
+        bool UpdateFinalizeVisitInfo(string addedItems, Guid? accountTypeGuid, string comment, Guid medinetPatientGuid, Guid? linkedCreatedGUID);
+    }
+}

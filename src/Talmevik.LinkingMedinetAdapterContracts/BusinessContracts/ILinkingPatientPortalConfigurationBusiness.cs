@@ -1,0 +1,7 @@
+namespace Talmevik.LinkingMedinetAdapterContracts.BusinessContracts
+{
+    public interface ILinkingPatientPortalConfigurationBusiness
+    {
+        bool UpdatePatientPortalConfigInfo();
+    }
+}

@@ -1,0 +1,16 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace Talmevik.LinkingMedinetAdapterCore.Domains.Pracnet
+{
+    [Table("Clinic")]
+    public class PracnetClinic
+    {
+        [Key]
+        public string Parameter { get; set; }
+
+        public string Value { get; set; }
+
+        public string Comment { get; set; }
+    }
+}
