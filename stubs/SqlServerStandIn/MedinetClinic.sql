@@ -1,0 +1,2 @@
+-- Stand-in for the MedinetClinic SQL Server database: the EF model holds every table the files use;
+-- the tables of sp_UpdateMedinetLookupValue and the other row-storing procedures are created on first call.
