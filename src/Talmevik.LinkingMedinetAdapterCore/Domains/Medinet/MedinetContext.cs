@@ -13,13 +13,6 @@ namespace Talmevik.LinkingMedinetAdapterCore.Domains.Medinet
             optionsBuilder.UseLazyLoadingProxies();
         }
 
-        protected override void OnModelCreating(ModelBuilder modelBuilder)
-        {
-            modelBuilder.Entity<TPatient>();
-            modelBuilder.Entity<TDocStaff>();
-            modelBuilder.Entity<TRefDoc>();
-        }
-
         public DbSet<MedinetClinic> MedinetClinics { get; set; }
 
         public DbSet<TBusiness> TBusinesses { get; set; }
