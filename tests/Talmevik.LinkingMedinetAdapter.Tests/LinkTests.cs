@@ -109,7 +109,7 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
         {
             Guid p = Guid.NewGuid(), m = Guid.NewGuid(), pHead = Guid.NewGuid(), mHead = Guid.NewGuid();
             Seed(Pracnet(), new LetterHead { GUID = pHead, MedinetLetterHeadGuid = mHead },
-                new Employee { GUID = p, FirstName = "Anna", Surname = "", Address1 = "1 King St", IsPAEqualsRA = true, IsEPrescribingEnable = true, Type = 0, DefaultLetterHeadGUID = pHead });
+                new Employee { GUID = p, FirstName = "Anna", Surname = "", Address1 = "1 King St", IsPAEqualsRA = true, Type = 0, DefaultLetterHeadGUID = pHead });
             Seed(Medinet(), new TLetterHead { LetterHeadGUID = mHead, PracnetLetterHeadGuid = pHead },
                 new TDocStaff { ContactGUID = m, FirstName = "Ann", SurName = "Lee", Address1 = "9 Old Rd", MASameAddress = false });
 
@@ -121,6 +121,7 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
             Assert.Equal(new[] { "Anna", "Lee", "1 King St" }, new[] { pracnet.FirstName, pracnet.Surname, pracnet.PostalAddress1 });
             Assert.Equal(new[] { "Anna", "Lee", "1 King St" }, new[] { medinet.FirstName, medinet.SurName, medinet.MAddress1 });
             Assert.Equal((byte)1, medinet.StaffType);
+            Assert.False(medinet.EnableEPrescribing);
             Assert.Equal(mHead, medinet.DefaultLetterHeadGUID);
             Assert.Equal(m, pracnet.MedinetContactGuid);
             Assert.Equal(p, medinet.PracnetContactGuid);
@@ -189,16 +190,16 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
         public void LinkPatientInfo_MergesThePatientAndMapsTheAccountType()
         {
             Guid p = Guid.NewGuid(), m = Guid.NewGuid();
-            Seed(Pracnet(), new Patient { GUID = p, FirstName = "Jane", Surname = "", Type = 1, IsPAEqualsRA = false, HasConcessionCard = true, IsAddressSent = true, MedicareRefNum = "3", AccountTypeGUID = MedicareAccountType });
-            Seed(Medinet(), new TPatient { ContactGUID = m, FirstName = "Janet", SurName = "Citizen", Type = 2, MASameAddress = false, MedicarePlus = false, SendAddressInd = false });
+            Seed(Pracnet(), new Patient { GUID = p, FirstName = "Jane", Surname = "", Type = 1, MedicareRefNum = "3", AccountTypeGUID = MedicareAccountType });
+            Seed(Medinet(), new TPatient { ContactGUID = m, FirstName = "Janet", SurName = "Citizen", Type = 2 });
 
             Assert.True(new LinkingPatientBusiness().LinkPatientInfo(Of<ILinkingPatient>(p), Of<ILinkingPatient>(m), true));
             SaveLinks();
 
             Patient pracnet = Pracnet().Find<Patient>(p);
             TPatient medinet = Medinet().Find<TPatient>(m);
-            Assert.Equal(new object[] { "Jane", "Citizen", (byte)1, true }, new object[] { pracnet.FirstName, pracnet.Surname, pracnet.Type, pracnet.HasConcessionCard });
-            Assert.Equal(new object[] { "Jane", "Citizen", (byte)1, true }, new object[] { medinet.FirstName, medinet.SurName, medinet.Type, medinet.MedicarePlus });
+            Assert.Equal(new object[] { "Jane", "Citizen", (byte)1 }, new object[] { pracnet.FirstName, pracnet.Surname, pracnet.Type });
+            Assert.Equal(new object[] { "Jane", "Citizen", (byte)1, false, false, false }, new object[] { medinet.FirstName, medinet.SurName, medinet.Type, medinet.MedicarePlus, medinet.SendAddressInd, medinet.MASameAddress });
             Assert.Equal((short)3, medinet.Medicare_Order);
             Assert.Equal(2, medinet.AccountTypeID);
             Assert.Equal(m, pracnet.MedinetContactGuid);

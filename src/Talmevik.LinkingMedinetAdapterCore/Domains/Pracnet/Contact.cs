@@ -19,7 +19,7 @@ namespace Talmevik.LinkingMedinetAdapterCore.Domains.Pracnet
 
         public bool? IsTSI { get; set; }
 
-        public bool? IsPAEqualsRA { get; set; }
+        public bool IsPAEqualsRA { get; set; }
 
         public byte? Type { get; set; }
 

@@ -21,7 +21,7 @@ namespace Talmevik.LinkingMedinetAdapterCore.Domains.Pracnet
         public bool IsVocationallyRegistered { get; set; }
 
         [Column("IsEPrescribingEnable")]
-        public bool? IsEPrescribingEnable { get; set; }
+        public bool IsEPrescribingEnable { get; set; }
 
         public int? ListOrder { get; set; }
 

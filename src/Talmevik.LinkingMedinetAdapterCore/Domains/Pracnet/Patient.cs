@@ -25,9 +25,9 @@ namespace Talmevik.LinkingMedinetAdapterCore.Domains.Pracnet
 
         public DateTime? VeteranExpiryDate { get; set; }
 
-        public bool? HasConcessionCard { get; set; }
+        public bool HasConcessionCard { get; set; }
 
-        public bool? IsAddressSent { get; set; }
+        public bool IsAddressSent { get; set; }
 
         public bool? HasEFTRegistered { get; set; }
 
