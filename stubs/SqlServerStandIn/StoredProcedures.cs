@@ -64,6 +64,51 @@ namespace SqlServerStandIn
             { "sp_UpdatePracnetReferralDoctor", Link("Contacts", "GUID", "MedinetContactGuid", "@LinkedContactGUID", "@ContactGUID", "ReferringRequestingProvider") },
         };
 
+        // The column that takes a parameter whose column has another name: the field that the class's Link*Info merges with it.
+        // A column named here takes no parameter of its own name; any other parameter goes to the column of its own name.
+        private static readonly Dictionary<string, string> ParameterColumns = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "sp_UpdateMedinetBusinessAddress", "BranchName=Branch IsDefault=DefaultUse LinkedBusinessGUID=BusinessGUID" },
+            { "sp_UpdatePracnetBusinessAddress", "LinkedBusinessGUID=BusinessGUID" },
+            { "sp_UpdateMedinetDoctorLocation", "LinkedEmployeeGUID=DocStaffGUID LinkedDefaultLetterHeadGUID=DefaultLetterHeadGUID "
+                + "LinkedBusinessAddressGUID=BusinessAddressGUID LinkedPayeeProviderGUID=PayeeProviderGUID" },
+            { "sp_UpdatePracnetDoctorLocation", "LinkedEmployeeGUID=EmployeeGUID LinkedDefaultLetterHeadGUID=DefaultLetterHeadGUID "
+                + "LinkedBusinessAddressGUID=BusinessAddressGUID LinkedPayeeProviderGUID=PayeeProviderGUID" },
+            { "sp_UpdateMedinetEmailSmsTemplate", "IsSMS=SMS Body=TemplateEmail Note=Notes" },
+            { "sp_UpdateMedinetPatientRelationship", "LinkedPatientGUID=PatientGUID LinkedRelativeGUID=RelativeGUID" },
+            { "sp_UpdatePracnetPatientRelationship", "RelativeType=Relationship LinkedPatientGUID=PatientGUID LinkedRelativeGUID=RelativeGUID" },
+            { "sp_UpdateMedinetUserPatient", "LinkedUserGUID=UserGuid LinkedPatientGUID=PatientGuid" },
+            { "sp_UpdatePracnetUserPatient", "LinkedUserGUID=SecurityUserGUID LinkedPatientGUID=PatientGUID" },
+            { "sp_UpdateMedinetSecurityUser", "UserName=user_name Password=user_pwd FullName=user_full_name Description=user_description LinkedContactGUID=referGUID" },
+            { "sp_UpdatePracnetSecurityUser", "LinkedContactGUID=ContactGUID" },
+            { "sp_UpdateMedinetVaccineCode", "VaccineCode=HIC_CODE VaccineName=TYPE" },
+            { "sp_UpdatePracnetVaccineCode", "VaccineCode=Code VaccineName=Vaccine" },
+            { "sp_UpdateMedinetImmunisation", "VaccineName=TYPE SiteCode=SITE_CODE VaccineCode=HIC_CODE IsGivenHere=GIVEN_HERE DateOfImmunisation=DATETIME "
+                + "LinkedPatientGUID=PatientGUID LinkedDoctorGUID=DoctorGUID" },
+            { "sp_UpdatePracnetImmunisation", "Batch=VaccineBatchNumber Sequence=VaccineDose Comment=Note LinkedPatientGUID=PatientGUID" },
+            { "sp_UpdateMedinetReferalRequest", "LinkedPatientGUID=PatientGUID LinkedReferDocGUID=ReferDocGUID LinkedDeletedGUID=DeletedGuid" },
+            { "sp_UpdatePracnetReferalRequest", "DefaultUse=IsDefault FirstVisit=FirstVisitDate LinkedPatientGUID=PatientGUID "
+                + "LinkedReferDocGUID=ReferringProviderGUID LinkedDeletedGUID=DeletedGuid" },
+            { "sp_UpdateMedinetPatient", "IsTSI=TSI EmergencyNote=EmergencyContact NextOfKinNote=NextOfKinContact IsEmergencyEqualsNOK=SameAsEmergencyContact "
+                + "HasConcessionCard=MedicarePlus HasEFTRegistered=EFT IsAddressSent=SendAddressInd IsCTGCopaymentRegistered=RegisteredForCTGCopayment "
+                + "IsEPrescribingEnable=DisableePrescribing IsEPrescribingMsgShown=ShowMessageEPrescription WarningMessage=Message MedicareNum=Medicare_ "
+                + "MedicareOrder=Medicare_Order MedicareExpiry=Medicare_Expiry MedinetAccountTypeValue=AccountTypeID LinkedDeletedGUID=DeletedGUID" },
+            { "sp_UpdatePracnetPatient", "Aboriginal=IsAboriginal MASameAddress=IsPAEqualsRA MAddress1=PostalAddress1 MAddress2=PostalAddress2 "
+                + "MPostcode=PostalPostcode MState=PostalState MSuburb=PostalSuburb MedicareOrder=MedicareRefNum MedicareExpiry=MedicareExpiryDate "
+                + "PensionExpire=PensionExpireDate FundBrandId=FundId HealthFundNum=FundNumber HealthFundRef=FundRef "
+                + "PracnetAccountTypeValue=AccountTypeGUID LinkedDeletedGUID=DeletedGUID" },
+            { "sp_UpdateMedinetDoctorStaff", "IsTSI=TSI IsVocationallyRegistered=VocationalReg AuthNum=AuthNo ScriptNum=ScriptNo StateRegNum=StateRegNo "
+                + "SAWCNum=SAWCNo IsEPrescribingEnable=EnableEPrescribing ContactType=StaffType LinkedDefaultLetterHeadGUID=DefaultLetterHeadGUID "
+                + "LinkedDeletedGUID=DeletedGUID" },
+            { "sp_UpdatePracnetDoctorStaff", "Aboriginal=IsAboriginal MASameAddress=IsPAEqualsRA MAddress1=PostalAddress1 MAddress2=PostalAddress2 "
+                + "MPostcode=PostalPostcode MState=PostalState MSuburb=PostalSuburb ContactType=Type LinkedDefaultLetterHeadGUID=DefaultLetterHeadGUID "
+                + "LinkedDeletedGUID=DeletedGUID" },
+            { "sp_UpdateMedinetReferralDoctor", "IsTSI=TSI UsePathologyStdForm=STD_FORM Speciality=Specialist ExternalID=eClinicID HealthLinkId=ReferralNetID "
+                + "LinkedAttentionGUID=AttentionGUID" },
+            { "sp_UpdatePracnetReferralDoctor", "Aboriginal=IsAboriginal MASameAddress=IsPAEqualsRA MAddress1=PostalAddress1 MAddress2=PostalAddress2 "
+                + "MPostcode=PostalPostcode MState=PostalState MSuburb=PostalSuburb HealthLinkId=eClinicId LinkedAttentionGUID=AttentionGUID" },
+        };
+
         // These store their input parameters as one row of a table named after the procedure.
         private static readonly HashSet<string> RowProcedures = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
@@ -87,7 +132,10 @@ namespace SqlServerStandIn
             LinkProcedure link;
             if (LinkProcedures.TryGetValue(name, out link))
             {
-                return Upsert(db, link, parameters);
+                string pairs;
+                Dictionary<string, string> renamed = (ParameterColumns.TryGetValue(name, out pairs) ? pairs : "").Split(' ', StringSplitOptions.RemoveEmptyEntries)
+                    .Select(p => p.Split('=')).ToDictionary(p => p[0], p => p[1], StringComparer.OrdinalIgnoreCase);
+                return Upsert(db, link, renamed, parameters);
             }
             if (!RowProcedures.Contains(name))
             {
@@ -110,7 +158,7 @@ namespace SqlServerStandIn
             return null;
         }
 
-        private static Guid Upsert(SqliteConnection db, LinkProcedure link, List<RpcParameter> parameters)
+        private static Guid Upsert(SqliteConnection db, LinkProcedure link, Dictionary<string, string> renamed, List<RpcParameter> parameters)
         {
             List<Column> columns = Columns(db, link.Table);
             object linked = ToSqlite(Find(parameters, link.LinkedParameter));
@@ -123,7 +171,9 @@ namespace SqlServerStandIn
             foreach (RpcParameter parameter in parameters)
             {
                 string name = parameter.Name.TrimStart('@');
-                Column column = columns.FirstOrDefault(c => Same(c.Name, name));
+                string target;
+                Column column = renamed.TryGetValue(name, out target) ? columns.FirstOrDefault(c => Same(c.Name, target))
+                    : renamed.Values.Any(v => Same(v, name)) ? null : columns.FirstOrDefault(c => Same(c.Name, name));
                 if (parameter.IsOutput || column == null || Same(parameter.Name, link.LinkedParameter) || Same(parameter.Name, link.CallerParameter)
                     || Same(column.Name, link.Key) || Same(column.Name, link.BackLink))
                 {

@@ -75,7 +75,7 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
         {
             Guid p1 = Guid.NewGuid(), p2 = Guid.NewGuid();
             Seed(Pracnet(), new BusinessAddress { GUID = p1, StreetAddress = "1 George St" }, new BusinessAddress { GUID = p2, StreetAddress = "2 King St" });
-            ILinkingBusinessAddress one = Contract.Of<ILinkingBusinessAddress>(new { GUID = p1, StreetAddress = "1 George St", Suburb = "Sydney", FaxNumber = "02 9000 0001", ApptBookColor = (int?)255 });
+            ILinkingBusinessAddress one = Contract.Of<ILinkingBusinessAddress>(new { GUID = p1, BranchName = "Tidal", StreetAddress = "1 George St", Suburb = "Sydney", FaxNumber = "02 9000 0001", ApptBookColor = (int?)255 });
             ILinkingBusinessAddress two = Contract.Of<ILinkingBusinessAddress>(new { GUID = p2, StreetAddress = "2 King St", Suburb = "Newtown" });
             LinkingBusinessAddressBusiness business = new LinkingBusinessAddressBusiness();
 
@@ -85,7 +85,7 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
             List<TBusinessAddress> medinet = Medinet().TBusinessAddresses.ToList();
             List<BusinessAddress> pracnet = Pracnet().BusinessAddresses.ToList();
             TBusinessAddress m1 = medinet.Single(a => a.PracnetBusinessAddressGuid == p1), m2 = medinet.Single(a => a.PracnetBusinessAddressGuid == p2);
-            Assert.Equal(new object[] { "1 George St", "Sydney", "02 9000 0001", 255 }, new object[] { m1.StreetAddress, m1.Suburb, m1.FAX, m1.ApptBookColor });
+            Assert.Equal(new object[] { "Tidal", "1 George St", "Sydney", "02 9000 0001", 255 }, new object[] { m1.Branch, m1.StreetAddress, m1.Suburb, m1.FAX, m1.ApptBookColor });
             Assert.Equal(new[] { "2 King St", "Newtown" }, new[] { m2.StreetAddress, m2.Suburb });
             AssertLinked(p1, m1.PracnetBusinessAddressGuid, m1.GUID, pracnet.Single(a => a.GUID == p1).MedinetBusinessAddressGuid, one.LinkedBusinessAddressGuid);
             AssertLinked(p2, m2.PracnetBusinessAddressGuid, m2.GUID, pracnet.Single(a => a.GUID == p2).MedinetBusinessAddressGuid, two.LinkedBusinessAddressGuid);
@@ -164,9 +164,9 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
         [Fact]
         public void UpdateDoctorLocationInfo_OneAndAList_CreateTheMedinetLocationsAndLinkBothSides()
         {
-            Guid p1 = Guid.NewGuid(), p2 = Guid.NewGuid();
+            Guid p1 = Guid.NewGuid(), p2 = Guid.NewGuid(), doctor = Guid.NewGuid();
             Seed(Pracnet(), new ProviderBusinessAddress { GUID = p1, ProviderNum = "2426891A" }, new ProviderBusinessAddress { GUID = p2, ProviderNum = "2426892B" });
-            ILinkingDoctorLocation one = Contract.Of<ILinkingDoctorLocation>(new { GUID = p1, ProviderNum = "2426891A" });
+            ILinkingDoctorLocation one = Contract.Of<ILinkingDoctorLocation>(new { GUID = p1, ProviderNum = "2426891A", LinkedEmployeeGUID = (Guid?)doctor });
             ILinkingDoctorLocation two = Contract.Of<ILinkingDoctorLocation>(new { GUID = p2, ProviderNum = "2426892B" });
             LinkingDoctorLocationBusiness business = new LinkingDoctorLocationBusiness();
 
@@ -177,6 +177,7 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
             List<ProviderBusinessAddress> pracnet = Pracnet().ProviderBusinessAddresses.ToList();
             TLocation m1 = medinet.Single(l => l.PracnetDoctorLocationGuid == p1), m2 = medinet.Single(l => l.PracnetDoctorLocationGuid == p2);
             Assert.Equal(new[] { "2426891A", "2426892B" }, new[] { m1.ProviderNum, m2.ProviderNum });
+            Assert.Equal(doctor, m1.DocStaffGUID);
             AssertLinked(p1, m1.PracnetDoctorLocationGuid, m1.LocationGUID, pracnet.Single(a => a.GUID == p1).MedinetDoctorLocationGuid, one.LinkedDoctorLocationGuid);
             AssertLinked(p2, m2.PracnetDoctorLocationGuid, m2.LocationGUID, pracnet.Single(a => a.GUID == p2).MedinetDoctorLocationGuid, two.LinkedDoctorLocationGuid);
         }
@@ -188,13 +189,14 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
             Seed(Pracnet(), new Employee { GUID = p, FirstName = "Anna" });
             ILinkingDoctorStaff contract = Contract.Of<ILinkingDoctorStaff>(new
             {
-                ContactGUID = p, FirstName = "Anna", ContactSurname = "Lee", Address1 = "1 King St", MAddress1 = "PO Box 9", MASameAddress = true, PrescriberNum = "123456"
+                ContactGUID = p, FirstName = "Anna", ContactSurname = "Lee", Address1 = "1 King St", MAddress1 = "PO Box 9", MASameAddress = true, PrescriberNum = "123456", AuthNum = (int?)4321
             });
 
             Assert.True(new LinkingDoctorStaffBusiness().UpdateDoctorStaffInfo(contract));
 
             TDocStaff medinet = Medinet().TContacts.OfType<TDocStaff>().Single();
             Assert.Equal(new[] { "Anna", "Lee", "1 King St", "1 King St", "123456" }, new[] { medinet.FirstName, medinet.SurName, medinet.Address1, medinet.MAddress1, medinet.PrescriberNum });
+            Assert.Equal(4321, medinet.AuthNo);
             AssertLinked(p, medinet.PracnetContactGuid, medinet.ContactGUID, Pracnet().Find<Employee>(p).MedinetContactGuid, contract.LinkedContactGUID);
         }
 
@@ -203,12 +205,13 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
         {
             Guid p = Guid.NewGuid();
             Seed(Pracnet(), new MessageTemplate { GUID = p, IsSMS = true, Subject = "Reminder" });
-            ILinkingEmailSmsTemplate contract = Contract.Of<ILinkingEmailSmsTemplate>(new { GUID = p, IsSMS = true, Subject = "Reminder", Template = "See you at 9" });
+            ILinkingEmailSmsTemplate contract = Contract.Of<ILinkingEmailSmsTemplate>(new { GUID = p, IsSMS = true, Subject = "Reminder", Template = "See you at 9", Note = "sms" });
 
             Assert.True(new LinkingEmailSmsTemplateBusiness().UpdateEmailSmsTemplateInfo(contract));
 
             SMSTemplate medinet = Medinet().SMSTemplates.Single();
-            Assert.Equal(new[] { "Reminder", "See you at 9" }, new[] { medinet.Subject, medinet.Template });
+            Assert.Equal(new[] { "Reminder", "See you at 9", "sms" }, new[] { medinet.Subject, medinet.Template, medinet.Notes });
+            Assert.True(medinet.SMS);
             AssertLinked(p, medinet.PracnetEmailSmsTemplateGuid, medinet.GUID, Pracnet().MessageTemplates.Single().MedinetEmailSmsTemplateGuid, contract.LinkedEmailSmsTemplateGuid);
         }
 
@@ -217,12 +220,12 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
         {
             Guid p = Guid.NewGuid(), patient = Guid.NewGuid();
             Seed(Pracnet(), new Patient { GUID = patient }, new Immunisation { GUID = p, PatientGUID = patient, VaccineName = "Influenza" });
-            ILinkingImmunisation contract = Contract.Of<ILinkingImmunisation>(new { GUID = p, LinkedBatch = "B123", LinkedSequence = (byte?)2, ConsentProvider = "Parent", LinkedComment = "Left arm" });
+            ILinkingImmunisation contract = Contract.Of<ILinkingImmunisation>(new { GUID = p, LinkedVaccineName = "Influenza", LinkedBatch = "B123", LinkedSequence = (byte?)2, ConsentProvider = "Parent", LinkedComment = "Left arm" });
 
             Assert.True(new LinkingImmunisationBusiness().UpdateImmunisationInfo(contract));
 
             CN_IMMUNISATION clinic = Clinic().CN_IMMUNISATION.Single();
-            Assert.Equal(new object[] { "B123", (byte)2, "Parent", "Left arm" }, new object[] { clinic.BATCH, clinic.SEQUENCE, clinic.ConsentProvider, clinic.COMMENT });
+            Assert.Equal(new object[] { "Influenza", "B123", (byte)2, "Parent", "Left arm" }, new object[] { clinic.TYPE, clinic.BATCH, clinic.SEQUENCE, clinic.ConsentProvider, clinic.COMMENT });
             AssertLinked(p, clinic.PracnetImmunisationGuid, clinic.IMMUNISATIONGUID, Pracnet().Immunisations.Single().MedinetImmunisationGuid, contract.LinkedImmunisationGuid);
         }
 
@@ -236,6 +239,7 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
             Assert.True(new LinkingVaccineCodeBusiness().UpdateVaccineCodeInfo(contract));
 
             CN_IMMUNISATION_CODE clinic = Clinic().CN_IMMUNISATION_CODE.Single();
+            Assert.Equal(new[] { "FLU", "Influenza" }, new[] { clinic.HIC_CODE, clinic.TYPE });
             AssertLinked(p, clinic.PracnetVaccineCodeGuid, clinic.IMMUNISATIONCODEGUID, Pracnet().VaccineCodes.Single().MedinetVaccineCodeGuid, contract.LinkedVaccineCodeGuid);
         }
 
@@ -259,12 +263,12 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
         {
             Guid p = Guid.NewGuid();
             Seed(Pracnet(), new Patient { GUID = p, FirstName = "Jane" });
-            ILinkingPatient contract = Contract.Of<ILinkingPatient>(new { ContactGUID = p, FirstName = "Jane", ContactSurname = "Citizen", FileNum = "F-100", LifeCardNum = "LC42" });
+            ILinkingPatient contract = Contract.Of<ILinkingPatient>(new { ContactGUID = p, FirstName = "Jane", ContactSurname = "Citizen", FileNum = "F-100", LifeCardNum = "LC42", MedicareNum = "2123456701" });
 
             Assert.True(new LinkingPatientBusiness().UpdatePatientInfo(contract));
 
             TPatient medinet = Medinet().TContacts.OfType<TPatient>().Single();
-            Assert.Equal(new[] { "Jane", "Citizen", "F-100", "LC42" }, new[] { medinet.FirstName, medinet.SurName, medinet.FileNum, medinet.LifeCardNum });
+            Assert.Equal(new[] { "Jane", "Citizen", "F-100", "LC42", "2123456701" }, new[] { medinet.FirstName, medinet.SurName, medinet.FileNum, medinet.LifeCardNum, medinet.Medicare_ });
             AssertLinked(p, medinet.PracnetContactGuid, medinet.ContactGUID, Pracnet().Find<Patient>(p).MedinetContactGuid, contract.LinkedContactGUID);
         }
 
@@ -278,14 +282,14 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
         [Fact]
         public void UpdatePatientRelationshipInfo_CreatesTheMedinetRelativeAndLinksBothSides()
         {
-            Guid p = Guid.NewGuid();
+            Guid p = Guid.NewGuid(), patient = Guid.NewGuid();
             SeedRelationship(p, null);
-            ILinkingPatientRelationship contract = Contract.Of<ILinkingPatientRelationship>(new { GUID = p, RelativeType = "Mother" });
+            ILinkingPatientRelationship contract = Contract.Of<ILinkingPatientRelationship>(new { GUID = p, RelativeType = "Mother", LinkedPatientGUID = (Guid?)patient });
 
             Assert.True(new LinkingPatientRelationshipBusiness().UpdatePatientRelationshipInfo(contract));
 
             TRelative medinet = Medinet().TRelatives.Single();
-            Assert.Equal("Mother", medinet.RelativeType);
+            Assert.Equal(new object[] { "Mother", patient }, new object[] { medinet.RelativeType, medinet.PatientGUID });
             AssertLinked(p, medinet.PracnetPatientRelationshipGuid, medinet.GUID, Pracnet().FamilyRelationships.Single().MedinetPatientRelationshipGuid, contract.LinkedPatientRelationshipGUID);
         }
 
@@ -318,15 +322,18 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
         [Fact]
         public void UpdateReferalRequestInfo_CreatesTheMedinetReferralWithItsPeriodAndLinksBothSides()
         {
-            Guid p = Guid.NewGuid();
+            Guid p = Guid.NewGuid(), patient = Guid.NewGuid();
             SeedReferralRequests(p);
             DateTime firstVisit = new DateTime(2024, 2, 5);
-            ILinkingReferalRequest contract = Contract.Of<ILinkingReferalRequest>(new { RefRequestGUID = p, ReferralPeriod = "3 months", FirstVisit = (DateTime?)firstVisit, IsGP = true });
+            ILinkingReferalRequest contract = Contract.Of<ILinkingReferalRequest>(new
+            {
+                RefRequestGUID = p, ReferralPeriod = "3 months", FirstVisit = (DateTime?)firstVisit, IsGP = true, LinkedPatientGUID = (Guid?)patient
+            });
 
             Assert.True(new LinkingReferalRequestBusiness().UpdateReferalRequestInfo(contract));
 
             TReferralDetail medinet = Medinet().TReferralDetails.Single();
-            Assert.Equal(new object[] { "3 mths", firstVisit, true }, new object[] { medinet.ReferralPeriod, medinet.FirstVisit, medinet.IsGP });
+            Assert.Equal(new object[] { "3 mths", firstVisit, true, patient }, new object[] { medinet.ReferralPeriod, medinet.FirstVisit, medinet.IsGP, medinet.PatientGUID });
             AssertLinked(p, medinet.PracnetRefRequestGuid, medinet.ReferGUID, Pracnet().ReferralRequests.Single().MedinetRefRequestGuid, contract.LinkedRefRequestGUID);
         }
 
@@ -379,12 +386,12 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
         {
             Guid p = Guid.NewGuid();
             Seed(Pracnet(), new ReferringRequestingProvider { GUID = p, Surname = "Ng" });
-            ILinkingReferralDoctor contract = Contract.Of<ILinkingReferralDoctor>(new { ContactGUID = p, FirstName = "Tom", ContactSurname = "Ng", ProviderNum = "4455667X", ServiceType = "Cardiology" });
+            ILinkingReferralDoctor contract = Contract.Of<ILinkingReferralDoctor>(new { ContactGUID = p, FirstName = "Tom", ContactSurname = "Ng", ProviderNum = "4455667X", ServiceType = "Cardiology", Speciality = "Cardiologist" });
 
             Assert.True(new LinkingReferralDoctorBusiness().UpdateReferralDoctorInfo(contract));
 
             TRefDoc medinet = Medinet().TContacts.OfType<TRefDoc>().Single();
-            Assert.Equal(new[] { "Tom", "Ng", "4455667X", "Cardiology" }, new[] { medinet.FirstName, medinet.SurName, medinet.ProviderNum, medinet.ServiceType });
+            Assert.Equal(new[] { "Tom", "Ng", "4455667X", "Cardiology", "Cardiologist" }, new[] { medinet.FirstName, medinet.SurName, medinet.ProviderNum, medinet.ServiceType, medinet.Specialist });
             AssertLinked(p, medinet.PracnetContactGuid, medinet.ContactGUID, Pracnet().Find<ReferringRequestingProvider>(p).MedinetContactGuid, contract.LinkedContactGUID);
         }
 
@@ -398,20 +405,21 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
             Assert.True(new LinkingUserBusiness().UpdateSecurityUserInfo(contract));
 
             TSecurityUser medinet = Medinet().TSecurityUsers.Single();
-            Assert.Equal(new object[] { (byte)2, domainUser }, new object[] { medinet.AccessPatientsType, medinet.DomainUserGuid });
+            Assert.Equal(new object[] { "anna", (byte)2, domainUser }, new object[] { medinet.user_name, medinet.AccessPatientsType, medinet.DomainUserGuid });
             AssertLinked(p, medinet.PracnetUserGuid, medinet.userGUID, Pracnet().SecurityUsers.Single().MedinetUserGuid, contract.LinkedUserGuid);
         }
 
         [Fact]
         public void UpdateUserPatientInfo_CreatesTheMedinetDoctorPatientAndLinksBothSides()
         {
-            Guid p = Guid.NewGuid();
+            Guid p = Guid.NewGuid(), user = Guid.NewGuid();
             Seed(Pracnet(), new SecurityUserPatient { GUID = p, SecurityUserGUID = Guid.NewGuid(), PatientGUID = Guid.NewGuid() });
-            ILinkingUserPatient contract = Contract.Of<ILinkingUserPatient>(new { GUID = p });
+            ILinkingUserPatient contract = Contract.Of<ILinkingUserPatient>(new { GUID = p, LinkedUserGUID = (Guid?)user });
 
             Assert.True(new LinkingUserPatientBusiness().UpdateUserPatientInfo(contract));
 
             TDoctorPatient medinet = Medinet().TDoctorPatients.Single();
+            Assert.Equal(user, medinet.UserGuid);
             AssertLinked(p, medinet.PracnetUserPatientGuid, medinet.Guid, Pracnet().SecurityUserPatients.Single().MedinetUserPatientGuid, contract.LinkedUserPatientGUID);
         }
     }
