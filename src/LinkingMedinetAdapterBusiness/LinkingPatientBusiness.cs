@@ -108,9 +108,13 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
 
 
                 var NextOfKinContact = DatabaseConnectionManagement.MixValue(pracnetPatient.NextOfKinNote, medinetPatient.NextOfKinContact, replaceByPracnet);
+                pracnetPatient.NextOfKinNote = NextOfKinContact;
+                medinetPatient.NextOfKinContact = NextOfKinContact;
 
                 //Get the value of IsEmergencyEqualsNOK
                 var IsEmergencyEqualsNOK = DatabaseConnectionManagement.MixValue(pracnetPatient.IsEmergencyEqualsNOK, medinetPatient.SameAsEmergencyContact, replaceByPracnet);
+                pracnetPatient.IsEmergencyEqualsNOK = (bool?)IsEmergencyEqualsNOK;
+                medinetPatient.SameAsEmergencyContact = (bool?)IsEmergencyEqualsNOK;
 
                 var Fax = DatabaseConnectionManagement.MixValue(pracnetPatient.Fax, medinetPatient.FAX, replaceByPracnet);
                 pracnetPatient.Fax = Fax;
@@ -303,9 +307,9 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 pracnetPatient.IsCTGCopaymentRegistered = (bool?)IsCTGCopaymentRegistered;
                 medinetPatient.RegisteredForCTGCopayment = (bool?)IsCTGCopaymentRegistered;
 
-                var IsEPrescribingEnable = DatabaseConnectionManagement.MixValue(pracnetPatient.IsEPrescribingEnable, medinetPatient.DisableePrescribing, replaceByPracnet);
+                var IsEPrescribingEnable = DatabaseConnectionManagement.MixValue(pracnetPatient.IsEPrescribingEnable, !medinetPatient.DisableePrescribing, replaceByPracnet);
                 pracnetPatient.IsEPrescribingEnable = (bool?)IsEPrescribingEnable;
-                medinetPatient.DisableePrescribing = (bool?)IsEPrescribingEnable;
+                medinetPatient.DisableePrescribing = !(bool?)IsEPrescribingEnable;
 
                 var IsEPrescribingMsgShown = DatabaseConnectionManagement.MixValue(pracnetPatient.IsEPrescribingMsgShown, medinetPatient.ShowMessageEPrescription, replaceByPracnet);
                 pracnetPatient.IsEPrescribingMsgShown = (bool?)IsEPrescribingMsgShown;

@@ -326,7 +326,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             string destFile = Path.Combine(medinetSharedPath, "GlobalInvestigationConfig.config");
             try
             {
-                if (srcFile.ToLower() != destFile.ToLower())
+                if (srcFile.ToLower() != destFile.ToLower() && File.Exists(srcFile))
                 {
                     File.Copy(srcFile, destFile, true);
                 }
@@ -375,7 +375,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             string destFile = Path.Combine(pracnetSharedPath, "GlobalInvestigationConfig.config");
             try
             {
-                if (srcFile.ToLower() != destFile.ToLower())
+                if (srcFile.ToLower() != destFile.ToLower() && File.Exists(srcFile))
                 {
                     File.Copy(srcFile, destFile, true);
                 }

@@ -66,6 +66,7 @@ namespace SqlServerStandIn
 
         // The column that takes a parameter whose column has another name: the field that the class's Link*Info merges with it.
         // A column named here takes no parameter of its own name; any other parameter goes to the column of its own name.
+        // A column marked ! takes the negated flag (Link*Info merges the patient's IsEPrescribingEnable with !DisableePrescribing).
         private static readonly Dictionary<string, string> ParameterColumns = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             { "sp_UpdateMedinetBusinessAddress", "BranchName=Branch IsDefault=DefaultUse LinkedBusinessGUID=BusinessGUID" },
@@ -91,7 +92,7 @@ namespace SqlServerStandIn
                 + "LinkedReferDocGUID=ReferringProviderGUID LinkedDeletedGUID=DeletedGuid" },
             { "sp_UpdateMedinetPatient", "IsTSI=TSI EmergencyNote=EmergencyContact NextOfKinNote=NextOfKinContact IsEmergencyEqualsNOK=SameAsEmergencyContact "
                 + "HasConcessionCard=MedicarePlus HasEFTRegistered=EFT IsAddressSent=SendAddressInd IsCTGCopaymentRegistered=RegisteredForCTGCopayment "
-                + "IsEPrescribingEnable=DisableePrescribing IsEPrescribingMsgShown=ShowMessageEPrescription WarningMessage=Message MedicareNum=Medicare_ "
+                + "IsEPrescribingEnable=!DisableePrescribing IsEPrescribingMsgShown=ShowMessageEPrescription WarningMessage=Message MedicareNum=Medicare_ "
                 + "MedicareOrder=Medicare_Order MedicareExpiry=Medicare_Expiry MedinetAccountTypeValue=AccountTypeID LinkedDeletedGUID=DeletedGUID" },
             { "sp_UpdatePracnetPatient", "Aboriginal=IsAboriginal MASameAddress=IsPAEqualsRA MAddress1=PostalAddress1 MAddress2=PostalAddress2 "
                 + "MPostcode=PostalPostcode MState=PostalState MSuburb=PostalSuburb MedicareOrder=MedicareRefNum MedicareExpiry=MedicareExpiryDate "
@@ -172,14 +173,14 @@ namespace SqlServerStandIn
             {
                 string name = parameter.Name.TrimStart('@');
                 string target;
-                Column column = renamed.TryGetValue(name, out target) ? columns.FirstOrDefault(c => Same(c.Name, target))
-                    : renamed.Values.Any(v => Same(v, name)) ? null : columns.FirstOrDefault(c => Same(c.Name, name));
+                Column column = renamed.TryGetValue(name, out target) ? columns.FirstOrDefault(c => Same(c.Name, target.TrimStart('!')))
+                    : renamed.Values.Any(v => Same(v.TrimStart('!'), name)) ? null : columns.FirstOrDefault(c => Same(c.Name, name));
                 if (parameter.IsOutput || column == null || Same(parameter.Name, link.LinkedParameter) || Same(parameter.Name, link.CallerParameter)
                     || Same(column.Name, link.Key) || Same(column.Name, link.BackLink))
                 {
                     continue;
                 }
-                values[column.Name] = ToSqlite(parameter.Value);
+                values[column.Name] = ToSqlite(target != null && target.StartsWith("!") && parameter.Value is bool ? !(bool)parameter.Value : parameter.Value);
             }
             values[link.BackLink] = caller;
 

@@ -6,6 +6,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Talmevik.LinkingMedinetAdapterBusiness;
 using Talmevik.LinkingMedinetAdapterContracts.Common;
+using Talmevik.LinkingMedinetAdapterCore.Domains;
 using Talmevik.LinkingMedinetAdapterCore.Domains.Medinet;
 using Talmevik.LinkingMedinetAdapterCore.Domains.Pracnet;
 using Xunit;
@@ -90,6 +91,38 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
             Assert.Equal(pracnetCert, pracnet["ReferralNetCertFilePath"]);
             Assert.Equal("<config from medinet/>", File.ReadAllText(Path.Combine(pracnetShare, Config)));
             Assert.Equal("certificate", File.ReadAllText(pracnetCert));
+        }
+
+        [Fact]
+        public void MergeReferralNetConfig_NeitherHasTheConfigFile_CopiesMedinetParametersToPracnet()
+        {
+            string pracnetShare = Share("pracnet"), medinetShare = Share("medinet");
+            Seed(Pracnet(), P("SharedStoragePath", pracnetShare));
+            Seed(Medinet(), M("General_DocumentPath", medinetShare), M("ReferralNetURI", "https://services.referralnet.com.au"));
+
+            Assert.True(new LinkingReferralNetConfigBusiness().MergeReferralNetConfig());
+
+            Assert.Equal("https://services.referralnet.com.au", PracnetValues()["ReferralNetURI"]);
+            Assert.False(File.Exists(Path.Combine(pracnetShare, Config)));
+        }
+
+        [Fact]
+        public void InvestigationConfig_ReadsTheOldPlainPasswordsButSavesOnlyTheEncryptedOnes()
+        {
+            string file = Path.Combine(Folder, Config);
+            File.WriteAllText(file, "<InvestigationConfig><InvestigationDetails><InvestigationDetail><Provider>ReferralNet</Provider>"
+                + "<ClinicUsername>clinic</ClinicUsername><ClinicPassword>clinic-pass</ClinicPassword><CertPassword>cert-pass</CertPassword>"
+                + "<PasswordEncrypted>x1</PasswordEncrypted></InvestigationDetail></InvestigationDetails></InvestigationConfig>");
+
+            InvestigationConfig config = InvestigationConfig.Load(file);
+            InvestigationDetail detail = config.GetDetail(PROVIDERS.ReferralNet, false);
+            Assert.Equal(new[] { "clinic-pass", "cert-pass" }, new[] { detail.ClinicPassword, detail.CertPassword });
+            config.Save(file);
+
+            string saved = File.ReadAllText(file);
+            Assert.Contains("<ClinicUsername>clinic</ClinicUsername>", saved);
+            Assert.Contains("<PasswordEncrypted>x1</PasswordEncrypted>", saved);
+            Assert.DoesNotContain("-pass", saved);
         }
 
         [Fact]

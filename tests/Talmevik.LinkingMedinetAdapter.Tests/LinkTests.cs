@@ -169,6 +169,24 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
         }
 
         [Fact]
+        public void LinkImmunisationInfo_MedinetWins_PatientAndLocationNotLinkedYet_KeepsThePracnetLinks()
+        {
+            Guid p = Guid.NewGuid(), m = Guid.NewGuid(), pPatient = Guid.NewGuid(), mPatient = Guid.NewGuid(), unlinkedPatient = Guid.NewGuid(), unlinkedLocation = Guid.NewGuid();
+            Seed(Pracnet(), new Patient { GUID = pPatient, MedinetContactGuid = mPatient }, new Immunisation { GUID = p, VaccineName = "Fluvax", PatientGUID = pPatient });
+            Seed(Medinet(), new TPatient { ContactGUID = unlinkedPatient }, new TLocation { LocationGUID = unlinkedLocation });
+            Seed(Clinic(), new CN_IMMUNISATION { IMMUNISATIONGUID = m, TYPE = "Influenza", PatientGUID = unlinkedPatient, ProviderGUID = unlinkedLocation });
+
+            Assert.True(new LinkingImmunisationBusiness().LinkImmunisationInfo(Of<ILinkingImmunisation>(p), Of<ILinkingImmunisation>(m), false));
+            SaveLinks();
+
+            Immunisation pracnet = Pracnet().Immunisations.Single();
+            CN_IMMUNISATION medinet = Clinic().CN_IMMUNISATION.Single();
+            Assert.Equal(new object[] { "Influenza", pPatient, null }, new object[] { pracnet.VaccineName, pracnet.PatientGUID, pracnet.InformationProviderGUID });
+            Assert.Equal(new Guid?[] { mPatient, unlinkedLocation }, new[] { medinet.PatientGUID, medinet.ProviderGUID });
+            Assert.Equal(p, medinet.PracnetImmunisationGuid);
+        }
+
+        [Fact]
         public void LinkLetterHeadInfo_MergesTextAndStyles()
         {
             Guid p = Guid.NewGuid(), m = Guid.NewGuid();
@@ -190,8 +208,9 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
         public void LinkPatientInfo_MergesThePatientAndMapsTheAccountType()
         {
             Guid p = Guid.NewGuid(), m = Guid.NewGuid();
-            Seed(Pracnet(), new Patient { GUID = p, FirstName = "Jane", Surname = "", Type = 1, MedicareRefNum = "3", AccountTypeGUID = MedicareAccountType });
-            Seed(Medinet(), new TPatient { ContactGUID = m, FirstName = "Janet", SurName = "Citizen", Type = 2 });
+            Seed(Pracnet(), new Patient { GUID = p, FirstName = "Jane", Surname = "", Type = 1, MedicareRefNum = "3", AccountTypeGUID = MedicareAccountType,
+                NextOfKinNote = "", IsEmergencyEqualsNOK = true, IsEPrescribingEnable = true });
+            Seed(Medinet(), new TPatient { ContactGUID = m, FirstName = "Janet", SurName = "Citizen", Type = 2, NextOfKinContact = "Call her sister", SameAsEmergencyContact = false });
 
             Assert.True(new LinkingPatientBusiness().LinkPatientInfo(Of<ILinkingPatient>(p), Of<ILinkingPatient>(m), true));
             SaveLinks();
@@ -200,6 +219,8 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
             TPatient medinet = Medinet().Find<TPatient>(m);
             Assert.Equal(new object[] { "Jane", "Citizen", (byte)1 }, new object[] { pracnet.FirstName, pracnet.Surname, pracnet.Type });
             Assert.Equal(new object[] { "Jane", "Citizen", (byte)1, false, false, false }, new object[] { medinet.FirstName, medinet.SurName, medinet.Type, medinet.MedicarePlus, medinet.SendAddressInd, medinet.MASameAddress });
+            Assert.Equal(new object[] { "Call her sister", true, true }, new object[] { pracnet.NextOfKinNote, pracnet.IsEmergencyEqualsNOK, pracnet.IsEPrescribingEnable });
+            Assert.Equal(new object[] { "Call her sister", true, false }, new object[] { medinet.NextOfKinContact, medinet.SameAsEmergencyContact, medinet.DisableePrescribing });
             Assert.Equal((short)3, medinet.Medicare_Order);
             Assert.Equal(2, medinet.AccountTypeID);
             Assert.Equal(m, pracnet.MedinetContactGuid);
@@ -388,6 +409,36 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
             Assert.Equal(new object[] { "john", "Jo Smith", (byte)0 }, new object[] { medinet.user_name, medinet.user_full_name, medinet.AccessPatientsType });
             Assert.Equal(pContact, pracnet.ContactGUID);
             Assert.Empty(Medinet().TSecurityUserRoles);
+        }
+
+        [Fact]
+        public void LinkPatientRelationshipInfo_RelativeNotLinkedYet_ReturnsFalseAndLinksNothing()
+        {
+            Guid p = Guid.NewGuid(), m = Guid.NewGuid(), pPatient = Guid.NewGuid(), mPatient = Guid.NewGuid(), pRelative = Guid.NewGuid();
+            Seed(Pracnet(), new Patient { GUID = pPatient, MedinetContactGuid = mPatient }, new Patient { GUID = pRelative },
+                new FamilyRelationship { GUID = p, Relationship = "Mother", PatientGUID = pPatient, RelativeGUID = pRelative });
+            Seed(Medinet(), new TPatient { ContactGUID = mPatient, PracnetContactGuid = pPatient }, new TRelative { GUID = m });
+
+            Assert.False(new LinkingPatientRelationshipBusiness().LinkPatientRelationshipInfo(Of<ILinkingPatientRelationship>(p), Of<ILinkingPatientRelationship>(m), true));
+            SaveLinks();
+
+            Assert.Null(Pracnet().FamilyRelationships.Single().MedinetPatientRelationshipGuid);
+            Assert.Equal(new Guid?[] { null, null }, new[] { Medinet().TRelatives.Single().PatientGUID, Medinet().TRelatives.Single().PracnetPatientRelationshipGuid });
+        }
+
+        [Fact]
+        public void LinkReferralRequestInfo_PatientNotLinkedYet_ReturnsFalseAndLinksNothing()
+        {
+            Guid p = Guid.NewGuid(), m = Guid.NewGuid(), pPatient = Guid.NewGuid();
+            Seed(Pracnet(), new Patient { GUID = pPatient }, new ReferralRequest { GUID = p, ReferralPeriod = "12", PatientGUID = pPatient });
+            Seed(Medinet(), new TReferralDetail { ReferGUID = m, ReferralPeriod = "6 mths" });
+
+            Assert.False(new LinkingReferalRequestBusiness().LinkReferralRequestInfo(
+                Contract.Of<ILinkingReferalRequest>(new { RefRequestGUID = p }), Contract.Of<ILinkingReferalRequest>(new { RefRequestGUID = m }), true));
+            SaveLinks();
+
+            Assert.Null(Pracnet().ReferralRequests.Single().MedinetRefRequestGuid);
+            Assert.Equal("6 mths", Medinet().TReferralDetails.Single().ReferralPeriod);
         }
 
         [Fact]

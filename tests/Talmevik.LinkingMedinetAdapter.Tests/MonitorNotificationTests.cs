@@ -47,7 +47,7 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
             business.UpdateAssessmentDocument(source, new DateTime(2024, 3, 5, 14, 7, 9, 123), patient, "Citizen", "Jane");
 
             CN_FILE file = Clinic().CN_FILE.Single();
-            Assert.Equal("Doc240305020709123.zip", file.FileName); // hh: 12-hour clock (GAPS §11 #14)
+            Assert.Equal("Doc240305140709123.zip", file.FileName);
             Assert.Equal(new object[] { patient, "Jane, Citizen", "Pre-Procedure Assessment" }, new object[] { file.PatientGUID, file.PatientName, file.DocTitle });
             Assert.Equal("assessment", File.ReadAllText(Path.Combine(documents, file.FileName)));
             Assert.False(File.Exists(source));

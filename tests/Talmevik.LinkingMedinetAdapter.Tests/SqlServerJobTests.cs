@@ -141,7 +141,7 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
             ILinkingWaitingRoomView full = rows[0], sparse = rows[1];
             Assert.Equal(new object[] { service, 2, new DateTime(2024, 3, 5, 9, 30, 0), 12.5m, 1042, 3, true, doctor, patient },
                 new object[] { full.ServiceGuid, full.Flag, full.ApptTime, full.OwedTotal, full.InvoiceNum, full.SortOrder, full.MedicalRemoved, full.MedinetDoctorGUID, full.MedinetPatientGUID });
-            Assert.Equal("", full.Reason); // DBNull read as "" (GAPS §11 #16)
+            Assert.Null(full.Reason);
             Assert.Equal(new object[] { null, null, null, null, false, null, "Flu" },
                 new object[] { sparse.Flag, sparse.ApptTime, sparse.OwedTotal, sparse.InvoiceNum, sparse.MedicalRemoved, sparse.MedinetPatientGUID, sparse.Reason });
         }

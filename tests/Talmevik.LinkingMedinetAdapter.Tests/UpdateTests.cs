@@ -263,12 +263,14 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
         {
             Guid p = Guid.NewGuid();
             Seed(Pracnet(), new Patient { GUID = p, FirstName = "Jane" });
-            ILinkingPatient contract = Contract.Of<ILinkingPatient>(new { ContactGUID = p, FirstName = "Jane", ContactSurname = "Citizen", FileNum = "F-100", LifeCardNum = "LC42", MedicareNum = "2123456701" });
+            ILinkingPatient contract = Contract.Of<ILinkingPatient>(new { ContactGUID = p, FirstName = "Jane", ContactSurname = "Citizen", FileNum = "F-100", LifeCardNum = "LC42", MedicareNum = "2123456701",
+                IsEPrescribingEnable = (bool?)true });
 
             Assert.True(new LinkingPatientBusiness().UpdatePatientInfo(contract));
 
             TPatient medinet = Medinet().TContacts.OfType<TPatient>().Single();
             Assert.Equal(new[] { "Jane", "Citizen", "F-100", "LC42", "2123456701" }, new[] { medinet.FirstName, medinet.SurName, medinet.FileNum, medinet.LifeCardNum, medinet.Medicare_ });
+            Assert.False(medinet.DisableePrescribing);
             AssertLinked(p, medinet.PracnetContactGuid, medinet.ContactGUID, Pracnet().Find<Patient>(p).MedinetContactGuid, contract.LinkedContactGUID);
         }
 

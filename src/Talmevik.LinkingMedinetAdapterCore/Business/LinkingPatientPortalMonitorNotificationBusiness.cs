@@ -103,7 +103,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 cnFile.DocDate = issueDate;
                 cnFile.DateEntered = DateTime.Now;
                 cnFile.DocSource = 2;
-                cnFile.FileName = string.Format("Doc{0}.zip", issueDate.ToString("yyMMddhhmmssfff"));
+                cnFile.FileName = string.Format("Doc{0}.zip", issueDate.ToString("yyMMddHHmmssfff"));
                 cnFile.CreatedDate = DateTime.Now;
                 cnFile.CreatedGUID = Guid.Parse("47CBF3BB-8E94-407F-ABF4-7B1C04E24C69");
 

@@ -28,6 +28,17 @@ namespace Talmevik.LinkingMedinetAdapterCore.Domains
         public string ServiceBaseURL { get; set; }
         public string PasswordEncrypted { get; set; }
         public string CertPasswordEncrypted { get; set; }
+
+        // The plain passwords are read from an old config file but never written to one: only their encrypted forms are.
+        public bool ShouldSerializeClinicPassword()
+        {
+            return false;
+        }
+
+        public bool ShouldSerializeCertPassword()
+        {
+            return false;
+        }
     }
 
     public class InvestigationConfig

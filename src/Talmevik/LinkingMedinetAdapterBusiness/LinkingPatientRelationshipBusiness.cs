@@ -38,6 +38,10 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 if (medinetRe == null)
                     return false;
 
+                if (replaceByPracnet ? !pracnetRe.Patient.MedinetContactGuid.HasValue || !pracnetRe.Relative.MedinetContactGuid.HasValue
+                                     : !medinetRe.Patient.PracnetContactGuid.HasValue || !medinetRe.Relative.PracnetContactGuid.HasValue)
+                    return false;
+
                 var mixedString = DatabaseConnectionManagement.MixValue(pracnetRe.Relationship, medinetObj.RelativeType, replaceByPracnet);
                 pracnetRe.Relationship = mixedString;
                 medinetRe.RelativeType = mixedString;

@@ -31,7 +31,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                     query += " WHERE MedinetDoctorGUID='" + medinetDoctorGuid.Value.ToString() + "'";
                 }
 
-                SqlDataReader reader = DatabaseConnectionManagement.PracnetDatabaseHelper.ExecDataReader(query);
+                using SqlDataReader reader = DatabaseConnectionManagement.PracnetDatabaseHelper.ExecDataReader(query);
                 while (reader.Read())
                 {
                     IDataRecord dr = reader;
@@ -118,13 +118,13 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
 
 
                     // Reason
-                    waitingRoom.Reason = dr["Reason"] != null ? dr["Reason"].ToString() : null;
+                    waitingRoom.Reason = dr["Reason"] != DBNull.Value ? dr["Reason"].ToString() : null;
 
                     // Surname
-                    waitingRoom.Surname = dr["Surname"] != null ? dr["Surname"].ToString() : null;
+                    waitingRoom.Surname = dr["Surname"] != DBNull.Value ? dr["Surname"].ToString() : null;
 
                     // Firstname
-                    waitingRoom.Firstname = dr["Firstname"] != null ? dr["Firstname"].ToString() : null;
+                    waitingRoom.Firstname = dr["Firstname"] != DBNull.Value ? dr["Firstname"].ToString() : null;
 
                     // DOB
                     waitingRoom.DOB = null;
@@ -138,14 +138,14 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                     }
 
                     // FileNum
-                    waitingRoom.FileNum = dr["FileNum"] != null ? dr["FileNum"].ToString() : null;
+                    waitingRoom.FileNum = dr["FileNum"] != DBNull.Value ? dr["FileNum"].ToString() : null;
 
 
                     // MinorFileNum
-                    waitingRoom.MinorFileNum = dr["MinorFileNum"] != null ? dr["MinorFileNum"].ToString() : null;
+                    waitingRoom.MinorFileNum = dr["MinorFileNum"] != DBNull.Value ? dr["MinorFileNum"].ToString() : null;
 
                     // Warning
-                    waitingRoom.Warning = dr["Warning"] != null ? dr["Warning"].ToString() : null;
+                    waitingRoom.Warning = dr["Warning"] != DBNull.Value ? dr["Warning"].ToString() : null;
 
                     // InvoiceNum
                     waitingRoom.InvoiceNum = null;
@@ -171,10 +171,10 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
 
 
                     // DoctorName
-                    waitingRoom.DoctorName = dr["DoctorName"] != null ? dr["DoctorName"].ToString() : null;
+                    waitingRoom.DoctorName = dr["DoctorName"] != DBNull.Value ? dr["DoctorName"].ToString() : null;
 
                     // ScheduleName
-                    waitingRoom.ScheduleName = dr["ScheduleName"] != null ? dr["ScheduleName"].ToString() : null;
+                    waitingRoom.ScheduleName = dr["ScheduleName"] != DBNull.Value ? dr["ScheduleName"].ToString() : null;
 
                     // TimeArrived
                     waitingRoom.TimeArrived = null;
@@ -199,10 +199,10 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                     }
 
                     // WRUser
-                    waitingRoom.WRUser = dr["WRUser"] != null ? dr["WRUser"].ToString() : null;
+                    waitingRoom.WRUser = dr["WRUser"] != DBNull.Value ? dr["WRUser"].ToString() : null;
 
                     // ApptTable
-                    waitingRoom.ApptTable = dr["ApptTable"] != null ? dr["ApptTable"].ToString() : null;
+                    waitingRoom.ApptTable = dr["ApptTable"] != DBNull.Value ? dr["ApptTable"].ToString() : null;
 
 
                     // PatientType
@@ -236,7 +236,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                     }
 
                     // BusinessName
-                    waitingRoom.BusinessName = dr["BusinessName"] != null ? dr["BusinessName"].ToString() : null;
+                    waitingRoom.BusinessName = dr["BusinessName"] != DBNull.Value ? dr["BusinessName"].ToString() : null;
 
                     // MedinetDoctorGUID
                     waitingRoom.MedinetDoctorGUID = null;

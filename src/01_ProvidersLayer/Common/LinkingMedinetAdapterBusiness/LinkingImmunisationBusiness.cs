@@ -108,7 +108,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 else
                 {
                     Talmevik.LinkingMedinetAdapterCore.Domains.Medinet.TPatient patient = DatabaseConnectionManagement.MedinetContext.TContacts.OfType<Talmevik.LinkingMedinetAdapterCore.Domains.Medinet.TPatient>().SingleOrDefault(c => c.ContactGUID == medinetImmunisation.PatientGUID);
-                    if (patient != null)
+                    if (patient != null && patient.PracnetContactGuid.HasValue)
                     {
                         pracnetImmunisation.PatientGUID = patient.PracnetContactGuid.Value;
                     }
@@ -166,7 +166,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 else if (medinetImmunisation.ProviderGUID != null && pracnetImmunisation.InformationProviderBusinessAddress == null)
                 {
                     var loc = DatabaseConnectionManagement.MedinetContext.TLocations.FirstOrDefault(l => l.LocationGUID == medinetImmunisation.ProviderGUID.Value);
-                    if (loc != null)
+                    if (loc != null && loc.PracnetDoctorLocationGuid.HasValue)
                     {
                         pracnetImmunisation.InformationProviderGUID = loc.PracnetDoctorLocationGuid.Value;
                     }
@@ -180,7 +180,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                     else
                     {
                         var loc = DatabaseConnectionManagement.MedinetContext.TLocations.FirstOrDefault(l => l.LocationGUID == medinetImmunisation.ProviderGUID.Value);
-                        if (loc != null)
+                        if (loc != null && loc.PracnetDoctorLocationGuid.HasValue)
                         {
                             pracnetImmunisation.InformationProviderGUID = loc.PracnetDoctorLocationGuid.Value;
                         }

@@ -229,12 +229,12 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
         /// </returns>
         public IList<ILinkingSecurityUserView> LoadLinkingSecurityUsers(bool isPracnet)
         {
+            SqlDataReader sqlDataReaderResults = null;
             try
             {
                 // define sql query
                 string sqlQuery = "Select * from SecurityUserView";
 
-                SqlDataReader sqlDataReaderResults = null;
                 if (isPracnet)
                 {
                     sqlDataReaderResults =
@@ -301,6 +301,13 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             catch (Exception ex)
             {
                 throw ex;
+            }
+            finally
+            {
+                if (sqlDataReaderResults != null)
+                {
+                    sqlDataReaderResults.Close();
+                }
             }
         }
 

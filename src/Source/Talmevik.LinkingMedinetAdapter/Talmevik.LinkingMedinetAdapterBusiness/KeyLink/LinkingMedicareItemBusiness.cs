@@ -16,14 +16,14 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 // Get Pracnet items item
                 var pracnetQuery = "Select * from PracnetMedicareItemViewForMedi";
 
-                var reader = DatabaseConnectionManagement.PracnetDatabaseHelper.ExecDataReader(pracnetQuery);
+                using var reader = DatabaseConnectionManagement.PracnetDatabaseHelper.ExecDataReader(pracnetQuery);
                 while (reader.Read())
                 {
                     var row = reader;
                     var itemView = new LinkingMedicareItemViewDto
                     {
-                        ItemNum = row["ItemNum"] == null ? null : row["ItemNum"].ToString(),
-                        Description = row["Description"] == null ? null : row["Description"].ToString()
+                        ItemNum = row["ItemNum"] == DBNull.Value ? null : row["ItemNum"].ToString(),
+                        Description = row["Description"] == DBNull.Value ? null : row["Description"].ToString()
                     };
                     itemViews.Add(itemView);
                 }

@@ -46,6 +46,10 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 {
                     return false;
                 }
+                if (replaceByPracnet ? !pracnetRefDb.Patient.MedinetContactGuid.HasValue : !medinetRefDb.TPatient.PracnetContactGuid.HasValue)
+                {
+                    return false;
+                }
 
                 var refPeriod = DatabaseConnectionManagement.MixValue(pracnetRefDb.ReferralPeriod, medinetRefDb.ReferralPeriod, replaceByPracnet);
                 pracnetRefDb.ReferralPeriod = GetReferralPeriod(refPeriod);
@@ -172,9 +176,9 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                                 query = string.Format(UpdateMedinetExternalIdQuery, externalId, referalRequest.RefRequestGUID);
                                 DatabaseConnectionManagement.MedinetDatabaseHelper.ExecNonQuery(query);
                             }
-                        }
 
-                        referalRequest.LinkedRefRequestGUID = externalId;
+                            referalRequest.LinkedRefRequestGUID = externalId;
+                        }
                     }
 
                     if (DatabaseConnectionManagement.IsWorkingWithPracnet
