@@ -88,8 +88,8 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 string memo = DatabaseConnectionManagement.MixValue(pracnetCore.Note, medinetCore.Note, replaceByPracnet);
                 pracnetCore.Note = memo;medinetCore.Note = memo;
 
-                int? betBookColor = (int?)DatabaseConnectionManagement.MixValue(pracnetCore.ApptBookColor, medinetCore.ApptBookColor, replaceByPracnet);
-                pracnetCore.ApptBookColor = betBookColor;medinetCore.ApptBookColor = betBookColor;   
+                int? apptBookColor = (int?)DatabaseConnectionManagement.MixValue(pracnetCore.ApptBookColor, medinetCore.ApptBookColor, replaceByPracnet);
+                pracnetCore.ApptBookColor = apptBookColor;medinetCore.ApptBookColor = apptBookColor;   
 
                 bool isDefault = (bool)DatabaseConnectionManagement.MixValue(pracnetCore.IsDefault, medinetCore.DefaultUse, replaceByPracnet);
                 pracnetCore.IsDefault = isDefault;medinetCore.DefaultUse = isDefault;   

@@ -162,14 +162,14 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 var parameters = this.CreateLinkingParameters(doctorLocation, externalDoctorLocationGuidOut);
                 if(parameters!=null && parameters.Length>0)
                 {
-                    var flName = "sp_UpdateMedinetDoctorLocation";
+                    var spName = "sp_UpdateMedinetDoctorLocation";
                     if (!DatabaseConnectionManagement.IsWorkingWithPracnet)
                     {
-                        flName = "sp_UpdatePracnetDoctorLocation";
+                        spName = "sp_UpdatePracnetDoctorLocation";
                     }
                     LinkingBusinessLayerHelper.UpdateLinkingRecordDatabase(
                         DatabaseConnectionManagement.IsWorkingWithPracnet,
-                        flName,
+                        spName,
                         DatabaseConnectionManagement.PracnetDatabaseHelper,
                         DatabaseConnectionManagement.MedinetDatabaseHelper,
                         parameters,

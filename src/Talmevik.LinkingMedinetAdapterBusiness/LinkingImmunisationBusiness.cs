@@ -242,23 +242,23 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
 
                     if (newLinkedObjectGuidOut.Value != null)
                     {
-                        System.Guid newProptyGuid = System.Guid.Empty;
-                        if (System.Guid.TryParse(newLinkedObjectGuidOut.Value.ToString().Trim(), out newProptyGuid))
+                        System.Guid newGuid = System.Guid.Empty;
+                        if (System.Guid.TryParse(newLinkedObjectGuidOut.Value.ToString().Trim(), out newGuid))
                         {
                             string query = string.Empty;
 
                             if (DatabaseConnectionManagement.IsWorkingWithPracnet)
                             {
-                                query = string.Format(UpdatePracnetExternalIdQuery, newProptyGuid, immunisation.GUID);
+                                query = string.Format(UpdatePracnetExternalIdQuery, newGuid, immunisation.GUID);
                                 DatabaseConnectionManagement.PracnetDatabaseHelper.ExecNonQuery(query);
                             }
                             else
                             {
-                                query = string.Format(UpdateMedinetExternalIdQuery, newProptyGuid, immunisation.GUID);
+                                query = string.Format(UpdateMedinetExternalIdQuery, newGuid, immunisation.GUID);
                                 DatabaseConnectionManagement.MedinetClinicalDatabaseHelper.ExecNonQuery(query);
                             }
 
-                            immunisation.LinkedImmunisationGuid = newProptyGuid;
+                            immunisation.LinkedImmunisationGuid = newGuid;
                             
                         }
                     }

@@ -600,151 +600,151 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 return null;
             }
 
-            SqlParameter[] lCheckState = new SqlParameter[112];
+            SqlParameter[] parameters = new SqlParameter[112];
 
-            lCheckState[0] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkCode", linkingObj.LinkCode, 1);
-            lCheckState[1] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedContactGUID", linkingObj.LinkedContactGUID);
-            lCheckState[2] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ABN", linkingObj.ABN, 20);
-            lCheckState[3] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ACN", linkingObj.ACN, 20);
-            lCheckState[4] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Address1", linkingObj.Address1, 255);
-            lCheckState[5] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Address2", linkingObj.Address2, 255);
-            lCheckState[6] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@CreatedDate", linkingObj.RecordCreatedDate);
-            lCheckState[7] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedCreatedGUID", linkingObj.LinkedCreatedGUID);
-            lCheckState[8] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@DeletedDate", linkingObj.DeletedDate);
-            lCheckState[9] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedDeletedGUID", linkingObj.LinkedDeletedGUID);
-            lCheckState[10] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@DOB", linkingObj.ContactDOB);
-            lCheckState[11] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@DOBAccuracyCode", linkingObj.ContactDOBAccuracyCode, 3);
-            lCheckState[12] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Email", linkingObj.Email, 50);
-            lCheckState[13] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@EmergencyContact", linkingObj.EmergencyContact, 255);
-            lCheckState[14] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Fax", linkingObj.FaxNumber, 50);
-            lCheckState[15] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@FirstName", linkingObj.FirstName, 100);
-            lCheckState[16] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Gender", linkingObj.Gender, 50);
-            lCheckState[17] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HomePhone", linkingObj.HomePhone, 50);
-            lCheckState[18] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Aboriginal", linkingObj.Aboriginal);
-            lCheckState[19] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsECEqualsNOK", linkingObj.IsECEqualsNOK);
-            lCheckState[20] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsEmailAcceptable", linkingObj.IsEmailAcceptable); ;
-            lCheckState[21] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MASameAddress", linkingObj.MASameAddress); ;
-            lCheckState[22] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsSMSAcceptable", linkingObj.IsSMSAcceptable);
-            lCheckState[23] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsTSI", linkingObj.IsTSI);
-            lCheckState[24] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@KnownAs", linkingObj.KnownAs, 50);
-            lCheckState[25] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MiddleName", linkingObj.MiddleName, 30);
-            lCheckState[26] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Mobile", linkingObj.Mobile, 50);
-            lCheckState[27] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Note", linkingObj.Note, 4000);
-            lCheckState[28] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Occupation", linkingObj.Occupation, 255);
+            parameters[0] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkCode", linkingObj.LinkCode, 1);
+            parameters[1] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedContactGUID", linkingObj.LinkedContactGUID);
+            parameters[2] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ABN", linkingObj.ABN, 20);
+            parameters[3] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ACN", linkingObj.ACN, 20);
+            parameters[4] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Address1", linkingObj.Address1, 255);
+            parameters[5] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Address2", linkingObj.Address2, 255);
+            parameters[6] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@CreatedDate", linkingObj.RecordCreatedDate);
+            parameters[7] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedCreatedGUID", linkingObj.LinkedCreatedGUID);
+            parameters[8] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@DeletedDate", linkingObj.DeletedDate);
+            parameters[9] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedDeletedGUID", linkingObj.LinkedDeletedGUID);
+            parameters[10] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@DOB", linkingObj.ContactDOB);
+            parameters[11] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@DOBAccuracyCode", linkingObj.ContactDOBAccuracyCode, 3);
+            parameters[12] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Email", linkingObj.Email, 50);
+            parameters[13] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@EmergencyContact", linkingObj.EmergencyContact, 255);
+            parameters[14] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Fax", linkingObj.FaxNumber, 50);
+            parameters[15] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@FirstName", linkingObj.FirstName, 100);
+            parameters[16] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Gender", linkingObj.Gender, 50);
+            parameters[17] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HomePhone", linkingObj.HomePhone, 50);
+            parameters[18] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Aboriginal", linkingObj.Aboriginal);
+            parameters[19] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsECEqualsNOK", linkingObj.IsECEqualsNOK);
+            parameters[20] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsEmailAcceptable", linkingObj.IsEmailAcceptable); ;
+            parameters[21] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MASameAddress", linkingObj.MASameAddress); ;
+            parameters[22] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsSMSAcceptable", linkingObj.IsSMSAcceptable);
+            parameters[23] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsTSI", linkingObj.IsTSI);
+            parameters[24] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@KnownAs", linkingObj.KnownAs, 50);
+            parameters[25] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MiddleName", linkingObj.MiddleName, 30);
+            parameters[26] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Mobile", linkingObj.Mobile, 50);
+            parameters[27] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Note", linkingObj.Note, 4000);
+            parameters[28] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Occupation", linkingObj.Occupation, 255);
             if (linkingObj.MASameAddress && DatabaseConnectionManagement.IsWorkingWithPracnet)
             {
-                lCheckState[29] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MAddress1", linkingObj.Address1, 255);
-                lCheckState[30] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MAddress2", linkingObj.Address2, 255);
-                lCheckState[31] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MPostcode", linkingObj.Postcode, 6);
-                lCheckState[32] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MState", linkingObj.State, 50);
-                lCheckState[33] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MSuburb", linkingObj.Suburb, 50);
+                parameters[29] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MAddress1", linkingObj.Address1, 255);
+                parameters[30] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MAddress2", linkingObj.Address2, 255);
+                parameters[31] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MPostcode", linkingObj.Postcode, 6);
+                parameters[32] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MState", linkingObj.State, 50);
+                parameters[33] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MSuburb", linkingObj.Suburb, 50);
             }
             else
             {
-                lCheckState[29] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MAddress1", linkingObj.MAddress1, 255);
-                lCheckState[30] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MAddress2", linkingObj.MAddress2, 255);
-                lCheckState[31] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MPostcode", linkingObj.MPostcode, 6);
-                lCheckState[32] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MState", linkingObj.MState, 50);
-                lCheckState[33] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MSuburb", linkingObj.MSuburb, 50);
+                parameters[29] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MAddress1", linkingObj.MAddress1, 255);
+                parameters[30] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MAddress2", linkingObj.MAddress2, 255);
+                parameters[31] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MPostcode", linkingObj.MPostcode, 6);
+                parameters[32] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MState", linkingObj.MState, 50);
+                parameters[33] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MSuburb", linkingObj.MSuburb, 50);
             }
 
-            lCheckState[34] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Postcode", linkingObj.Postcode, 6);
-            lCheckState[35] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PreferredName", linkingObj.PreferredName, 50);
-            lCheckState[36] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ResidentialAddressType", linkingObj.ResidentialAddressType, 255);
-            lCheckState[37] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@State", linkingObj.State, 50);
-            lCheckState[38] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Suburb", linkingObj.Suburb, 50);
-            lCheckState[39] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Surname", linkingObj.ContactSurname, 100);
-            lCheckState[40] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Title", linkingObj.Title, 50);
-            lCheckState[41] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@UpdatedDate", linkingObj.UpdatedDate);
-            lCheckState[42] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedUpdatedGUID", linkingObj.LinkedUpdatedGUID);
-            lCheckState[43] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@WorkPhone", linkingObj.WorkPhone, 50);
+            parameters[34] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Postcode", linkingObj.Postcode, 6);
+            parameters[35] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PreferredName", linkingObj.PreferredName, 50);
+            parameters[36] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ResidentialAddressType", linkingObj.ResidentialAddressType, 255);
+            parameters[37] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@State", linkingObj.State, 50);
+            parameters[38] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Suburb", linkingObj.Suburb, 50);
+            parameters[39] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Surname", linkingObj.ContactSurname, 100);
+            parameters[40] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Title", linkingObj.Title, 50);
+            parameters[41] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@UpdatedDate", linkingObj.UpdatedDate);
+            parameters[42] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedUpdatedGUID", linkingObj.LinkedUpdatedGUID);
+            parameters[43] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@WorkPhone", linkingObj.WorkPhone, 50);
 
-            lCheckState[44] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ATSI", linkingObj.ATSI, SqlDbType.TinyInt);
-            lCheckState[45] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@BankAccountName", linkingObj.BankAccountName, 30);
-            lCheckState[46] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@BankAccountNum", linkingObj.BankAccountNum, 9);
-            lCheckState[47] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@BSBCode", linkingObj.BSBCode, 6);
-            lCheckState[48] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@CommunityCode", linkingObj.CommunityCode, 5);
+            parameters[44] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ATSI", linkingObj.ATSI, SqlDbType.TinyInt);
+            parameters[45] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@BankAccountName", linkingObj.BankAccountName, 30);
+            parameters[46] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@BankAccountNum", linkingObj.BankAccountNum, 9);
+            parameters[47] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@BSBCode", linkingObj.BSBCode, 6);
+            parameters[48] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@CommunityCode", linkingObj.CommunityCode, 5);
 
-            lCheckState[49] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ContactGUID", linkingObj.ContactGUID);
-            lCheckState[50] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@CountryOfBirth", linkingObj.CountryOfBirth, 50);
-            lCheckState[51] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@CultureBackground", linkingObj.CultureBackground, 50);
-            lCheckState[52] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@DATE_HCC", linkingObj.DATE_HCC);
-            lCheckState[53] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@DateDeceased", linkingObj.DateDeceased);
-            lCheckState[54] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@EmergencyGUID", linkingObj.EmergencyGUID);
-            lCheckState[55] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedEmergencyGUID", linkingObj.LinkedEmergencyGUID);
-            lCheckState[56] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@EmergencyNote", linkingObj.EmergencyNote, 255);
-            lCheckState[57] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@EmergencyRelationship", linkingObj.EmergencyRelationship, 100);
-            lCheckState[58] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@EntitlementId", linkingObj.EntitlementId, 20);
-            lCheckState[59] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@FileNum", linkingObj.FileNum, 50);
-            lCheckState[60] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HasConcessionCard", linkingObj.HasConcessionCard);
-            lCheckState[61] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HasEFTRegistered", linkingObj.HasEFTRegistered);
-            lCheckState[62] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IHIAssignedDate", linkingObj.IHIAssignedDate);
-            lCheckState[63] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IHINumber", linkingObj.IHINumber, 16);
-            lCheckState[64] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IHINumberStatus", linkingObj.IHINumberStatus, 50);
-            lCheckState[65] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IHIRecordStatus", linkingObj.IHIRecordStatus, 50);
-            lCheckState[66] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IHIUnresolvedDate", linkingObj.IHIUnresolvedDate);
-            lCheckState[67] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsAddressSent", linkingObj.IsAddressSent);
-            lCheckState[68] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsCTGCopaymentRegistered", linkingObj.IsCTGCopaymentRegistered);
-            lCheckState[69] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsEmergencyEqualsNOK", linkingObj.IsEmergencyEqualsNOK);
-            lCheckState[70] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsEPrescribingEnable", linkingObj.IsEPrescribingEnable);
-            lCheckState[71] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsEPrescribingMsgShown", linkingObj.IsEPrescribingMsgShown);
-            lCheckState[72] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MaritalStatusId", linkingObj.MaritalStatusId, SqlDbType.TinyInt);
-            lCheckState[73] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MinorFileNum", linkingObj.MinorFileNum, 50);
-            lCheckState[74] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedNextOfKinGUID", linkingObj.LinkedNextOfKinGUID);
-            lCheckState[75] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedPayerGUID", linkingObj.LinkedPayerGUID);
-            lCheckState[76] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@NextOfKinNote", linkingObj.NextOfKinNote, 255);
-            lCheckState[77] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@NextOfKinRelationship", linkingObj.NextOfKinRelationship, 100);
-            lCheckState[78] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ORIGIN_CODE", linkingObj.ORIGIN_CODE, 1);
-            lCheckState[79] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PHARM_CODE_1", linkingObj.PHARM_CODE_1);
-            lCheckState[80] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PHARM_CODE_2", linkingObj.PHARM_CODE_2);
-            lCheckState[81] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PREFERRED_DOCTOR", linkingObj.PREFERRED_DOCTOR, 50);
-            lCheckState[82] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@RESEARCH", linkingObj.RESEARCH, 2);
-            lCheckState[83] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@SALUTATION", linkingObj.SALUTATION, 50);
-            lCheckState[84] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@STATEMENT_HOLD", linkingObj.STATEMENT_HOLD);
-            lCheckState[85] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Type", linkingObj.Type);
-            lCheckState[86] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@WarningMessage", linkingObj.WarningMessage, 255);
-            lCheckState[87] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@InterpreterRequired", linkingObj.InterpreterRequired);
+            parameters[49] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ContactGUID", linkingObj.ContactGUID);
+            parameters[50] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@CountryOfBirth", linkingObj.CountryOfBirth, 50);
+            parameters[51] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@CultureBackground", linkingObj.CultureBackground, 50);
+            parameters[52] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@DATE_HCC", linkingObj.DATE_HCC);
+            parameters[53] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@DateDeceased", linkingObj.DateDeceased);
+            parameters[54] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@EmergencyGUID", linkingObj.EmergencyGUID);
+            parameters[55] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedEmergencyGUID", linkingObj.LinkedEmergencyGUID);
+            parameters[56] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@EmergencyNote", linkingObj.EmergencyNote, 255);
+            parameters[57] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@EmergencyRelationship", linkingObj.EmergencyRelationship, 100);
+            parameters[58] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@EntitlementId", linkingObj.EntitlementId, 20);
+            parameters[59] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@FileNum", linkingObj.FileNum, 50);
+            parameters[60] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HasConcessionCard", linkingObj.HasConcessionCard);
+            parameters[61] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HasEFTRegistered", linkingObj.HasEFTRegistered);
+            parameters[62] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IHIAssignedDate", linkingObj.IHIAssignedDate);
+            parameters[63] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IHINumber", linkingObj.IHINumber, 16);
+            parameters[64] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IHINumberStatus", linkingObj.IHINumberStatus, 50);
+            parameters[65] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IHIRecordStatus", linkingObj.IHIRecordStatus, 50);
+            parameters[66] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IHIUnresolvedDate", linkingObj.IHIUnresolvedDate);
+            parameters[67] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsAddressSent", linkingObj.IsAddressSent);
+            parameters[68] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsCTGCopaymentRegistered", linkingObj.IsCTGCopaymentRegistered);
+            parameters[69] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsEmergencyEqualsNOK", linkingObj.IsEmergencyEqualsNOK);
+            parameters[70] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsEPrescribingEnable", linkingObj.IsEPrescribingEnable);
+            parameters[71] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsEPrescribingMsgShown", linkingObj.IsEPrescribingMsgShown);
+            parameters[72] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MaritalStatusId", linkingObj.MaritalStatusId, SqlDbType.TinyInt);
+            parameters[73] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MinorFileNum", linkingObj.MinorFileNum, 50);
+            parameters[74] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedNextOfKinGUID", linkingObj.LinkedNextOfKinGUID);
+            parameters[75] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedPayerGUID", linkingObj.LinkedPayerGUID);
+            parameters[76] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@NextOfKinNote", linkingObj.NextOfKinNote, 255);
+            parameters[77] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@NextOfKinRelationship", linkingObj.NextOfKinRelationship, 100);
+            parameters[78] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ORIGIN_CODE", linkingObj.ORIGIN_CODE, 1);
+            parameters[79] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PHARM_CODE_1", linkingObj.PHARM_CODE_1);
+            parameters[80] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PHARM_CODE_2", linkingObj.PHARM_CODE_2);
+            parameters[81] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PREFERRED_DOCTOR", linkingObj.PREFERRED_DOCTOR, 50);
+            parameters[82] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@RESEARCH", linkingObj.RESEARCH, 2);
+            parameters[83] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@SALUTATION", linkingObj.SALUTATION, 50);
+            parameters[84] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@STATEMENT_HOLD", linkingObj.STATEMENT_HOLD);
+            parameters[85] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Type", linkingObj.Type);
+            parameters[86] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@WarningMessage", linkingObj.WarningMessage, 255);
+            parameters[87] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@InterpreterRequired", linkingObj.InterpreterRequired);
 
 
 
-            lCheckState[88] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MedicareNum", linkingObj.MedicareNum, 50);
-            lCheckState[89] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MedicareOrder", linkingObj.MedicareOrder);
-            lCheckState[90] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MedicareExpiry", linkingObj.MedicareExpiry);
-            lCheckState[91] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@VeteranNum", linkingObj.VeteranNum, 50);
-            lCheckState[92] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@VeteranCardColour", linkingObj.VeteranCardColour, 50);
-            lCheckState[93] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PensionCode", linkingObj.PensionCode, 50);
-            lCheckState[94] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PensionColour", linkingObj.PensionColour, 50);
+            parameters[88] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MedicareNum", linkingObj.MedicareNum, 50);
+            parameters[89] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MedicareOrder", linkingObj.MedicareOrder);
+            parameters[90] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MedicareExpiry", linkingObj.MedicareExpiry);
+            parameters[91] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@VeteranNum", linkingObj.VeteranNum, 50);
+            parameters[92] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@VeteranCardColour", linkingObj.VeteranCardColour, 50);
+            parameters[93] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PensionCode", linkingObj.PensionCode, 50);
+            parameters[94] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PensionColour", linkingObj.PensionColour, 50);
 
-            lCheckState[95] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PensionExpire", linkingObj.PensionExpire);
-            lCheckState[96] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@SafetyNetNo", linkingObj.SafetyNetNo, 50);
-            lCheckState[97] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@SafetyNetColour", linkingObj.SafetyNetColour, 50);
-            lCheckState[98] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@SafetyNetExpire", linkingObj.SafetyNetExpire);
-            lCheckState[99] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@FundBrandId", linkingObj.FundBrandId, 255);
-            lCheckState[100] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HealthFundName", linkingObj.HealthFundName, 255);
-            lCheckState[101] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HealthFundNum", linkingObj.HealthFundNum, 255);
-            lCheckState[102] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HealthFundRef", linkingObj.HealthFundRef, 255);
-            lCheckState[103] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HealthFundLevel", linkingObj.HealthFundLevel, 255);
-            lCheckState[104] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HealthFundJoinDate", linkingObj.HealthFundJoinDate);
+            parameters[95] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PensionExpire", linkingObj.PensionExpire);
+            parameters[96] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@SafetyNetNo", linkingObj.SafetyNetNo, 50);
+            parameters[97] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@SafetyNetColour", linkingObj.SafetyNetColour, 50);
+            parameters[98] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@SafetyNetExpire", linkingObj.SafetyNetExpire);
+            parameters[99] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@FundBrandId", linkingObj.FundBrandId, 255);
+            parameters[100] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HealthFundName", linkingObj.HealthFundName, 255);
+            parameters[101] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HealthFundNum", linkingObj.HealthFundNum, 255);
+            parameters[102] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HealthFundRef", linkingObj.HealthFundRef, 255);
+            parameters[103] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HealthFundLevel", linkingObj.HealthFundLevel, 255);
+            parameters[104] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HealthFundJoinDate", linkingObj.HealthFundJoinDate);
 
-            lCheckState[105] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@AliasFirstName", linkingObj.AliasFirstName, 30);
-            lCheckState[106] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@AliasSurname", linkingObj.AliasSurname, 30);
+            parameters[105] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@AliasFirstName", linkingObj.AliasFirstName, 30);
+            parameters[106] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@AliasSurname", linkingObj.AliasSurname, 30);
 
             if (DatabaseConnectionManagement.IsWorkingWithPracnet)
             {
-                lCheckState[107] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MedinetAccountTypeValue", LinkingConstants.GetMedinetAccountType(linkingObj.PracnetAccountTypeValue));
-                lCheckState[108] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PracnetAccountTypeValue", linkingObj.PracnetAccountTypeValue);
+                parameters[107] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MedinetAccountTypeValue", LinkingConstants.GetMedinetAccountType(linkingObj.PracnetAccountTypeValue));
+                parameters[108] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PracnetAccountTypeValue", linkingObj.PracnetAccountTypeValue);
             }
             else
             {
-                lCheckState[107] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MedinetAccountTypeValue", linkingObj.MedinetAccountTypeValue);
-                lCheckState[108] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PracnetAccountTypeValue", LinkingConstants.GetPracnetAccountType(linkingObj.MedinetAccountTypeValue));
+                parameters[107] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MedinetAccountTypeValue", linkingObj.MedinetAccountTypeValue);
+                parameters[108] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PracnetAccountTypeValue", LinkingConstants.GetPracnetAccountType(linkingObj.MedinetAccountTypeValue));
             }
 
-            lCheckState[109] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LifeCardNum", linkingObj.LifeCardNum, SqlDbType.VarChar);
-            lCheckState[110] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PatientPortalID", linkingObj.PatientPortalID);
-            lCheckState[111] = newLinkedObjectGuidOut;
+            parameters[109] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LifeCardNum", linkingObj.LifeCardNum, SqlDbType.VarChar);
+            parameters[110] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PatientPortalID", linkingObj.PatientPortalID);
+            parameters[111] = newLinkedObjectGuidOut;
 
-            return lCheckState;
+            return parameters;
         }
 
         private bool UpdatePatientDatabase(bool fromPracnet,

@@ -97,8 +97,8 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                         {
                             pracnetUserPatient.SecurityUserGUID = user.PracnetUserGuid.Value;
                             // update access patient type in pracnet
-                            var userPractice = DatabaseConnectionManagement.PracnetContext.SecurityUsers.FirstOrDefault(x => x.GUID == pracnetUserPatient.SecurityUserGUID);
-                            userPractice.AccessPatientsType = user.AccessPatientsType;
+                            var userPracnet = DatabaseConnectionManagement.PracnetContext.SecurityUsers.FirstOrDefault(x => x.GUID == pracnetUserPatient.SecurityUserGUID);
+                            userPracnet.AccessPatientsType = user.AccessPatientsType;
 
                         }
                     }
