@@ -99,11 +99,11 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             try
             {
                 // Create output parameter
-                var externalSecurityUserGuidOut = new SqlParameter("@NewLinkedObjectGUID", System.Data.SqlDbType.UniqueIdentifier)
+                var newLinkedObjectGuidOut = new SqlParameter("@NewLinkedObjectGUID", System.Data.SqlDbType.UniqueIdentifier)
                                                       {
                                                           Direction = System.Data.ParameterDirection.Output
                                                       };
-                SqlParameter[] linkingParameters = CreateLinkingParameters(bankAccount, externalSecurityUserGuidOut);
+                SqlParameter[] linkingParameters = CreateLinkingParameters(bankAccount, newLinkedObjectGuidOut);
                 if (linkingParameters != null && linkingParameters.Length > 0)
                 {
                     string storeProcedureName = "sp_UpdateMedinetBankAccount";
@@ -114,12 +114,12 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                                                                            , storeProcedureName, DatabaseConnectionManagement.PracnetDatabaseHelper
                                                                            , DatabaseConnectionManagement.MedinetDatabaseHelper,
                                                                            linkingParameters
-                                                                           , externalSecurityUserGuidOut);
+                                                                           , newLinkedObjectGuidOut);
                     // Check if a new linking record guid was returned and update the external system with the linked object's guid
-                    if (externalSecurityUserGuidOut.Value != null)
+                    if (newLinkedObjectGuidOut.Value != null)
                     {
                         Guid result = Guid.Empty;
-                        if (Guid.TryParse(externalSecurityUserGuidOut.Value.ToString().Trim(), out result))
+                        if (Guid.TryParse(newLinkedObjectGuidOut.Value.ToString().Trim(), out result))
                         {
                             string query = string.Empty;
                             if (DatabaseConnectionManagement.IsWorkingWithPracnet)

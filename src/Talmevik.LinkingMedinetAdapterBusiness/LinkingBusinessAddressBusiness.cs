@@ -130,9 +130,9 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
         {
             try
             {
-                SqlParameter externalSecurityUserGuidOut = new SqlParameter("@NewExternalBusinessAddressGUID", System.Data.SqlDbType.UniqueIdentifier) { Direction = System.Data.ParameterDirection.Output };
+                SqlParameter newExternalBusinessAddressGuidOut = new SqlParameter("@NewExternalBusinessAddressGUID", System.Data.SqlDbType.UniqueIdentifier) { Direction = System.Data.ParameterDirection.Output };
 
-                SqlParameter[] parameters = CreateLinkingParameters(businessAddress, externalSecurityUserGuidOut);
+                SqlParameter[] parameters = CreateLinkingParameters(businessAddress, newExternalBusinessAddressGuidOut);
                 if (parameters == null || parameters.Length <= 0)
                 {
                     return true;
@@ -144,12 +144,12 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                     storeProcedureName = "sp_UpdatePracnetBusinessAddress";
                 }
 
-                LinkingBusinessLayerHelper.UpdateLinkingRecordDatabase(DatabaseConnectionManagement.IsWorkingWithPracnet, storeProcedureName, DatabaseConnectionManagement.PracnetDatabaseHelper, DatabaseConnectionManagement.MedinetDatabaseHelper, parameters, externalSecurityUserGuidOut);
+                LinkingBusinessLayerHelper.UpdateLinkingRecordDatabase(DatabaseConnectionManagement.IsWorkingWithPracnet, storeProcedureName, DatabaseConnectionManagement.PracnetDatabaseHelper, DatabaseConnectionManagement.MedinetDatabaseHelper, parameters, newExternalBusinessAddressGuidOut);
 
-                if (externalSecurityUserGuidOut.Value != null)
+                if (newExternalBusinessAddressGuidOut.Value != null)
                 {
                     Guid outGuid;
-                    if (Guid.TryParse(externalSecurityUserGuidOut.Value.ToString().Trim(), out outGuid))
+                    if (Guid.TryParse(newExternalBusinessAddressGuidOut.Value.ToString().Trim(), out outGuid))
                     {
                         var updateQuery = string.Empty;
                         if (DatabaseConnectionManagement.IsWorkingWithPracnet)
@@ -178,40 +178,40 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
         /// <summary>
         /// Create sql parameters for insert/update business address info.
         /// </summary>
-        /// <param name="patient"></param>
-        /// <param name="externalSecurityUserGuidOut">The output guid parameter.</param>
+        /// <param name="linkingObj"></param>
+        /// <param name="newExternalBusinessAddressGuidOut">The output guid parameter.</param>
         /// <returns></returns>
-        private SqlParameter[] CreateLinkingParameters(ILinkingBusinessAddress patient, SqlParameter externalSecurityUserGuidOut)
+        private SqlParameter[] CreateLinkingParameters(ILinkingBusinessAddress linkingObj, SqlParameter newExternalBusinessAddressGuidOut)
         {
-            if (patient == null)
+            if (linkingObj == null)
             {
                 return null;
             }
 
             return new[]
             {
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkCode", patient.LinkCode, 1),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedBusinessAddressGuid", patient.LinkedBusinessAddressGuid),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@GUID", patient.GUID),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedBusinessGUID", patient.LinkedBusinessGUID),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@BranchName", patient.BranchName, 255),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@StreetAddress", patient.StreetAddress, 255),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@Postcode", patient.Postcode, 6),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@Suburb", patient.Suburb, 50),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@State", patient.State, 3),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@WorkPhone", patient.WorkPhone, 50),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@Email", patient.Email, 50),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@Fax", patient.FaxNumber, 50),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@Note", patient.Note, 255),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@ApptBookColor", patient.ApptBookColor),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsDefault", patient.IsDefault),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedCreatedGUID", patient.LinkedCreatedGUID),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedDeletedGUID", patient.LinkedDeletedGUID),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@CreatedDate", patient.RecordCreatedDate),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@DeletedDate", patient.DeletedDate),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@UpdatedDate", patient.UpdatedDate),
-                SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedUpdatedGUID", patient.LinkedUpdatedGUID),
-                externalSecurityUserGuidOut
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkCode", linkingObj.LinkCode, 1),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedBusinessAddressGuid", linkingObj.LinkedBusinessAddressGuid),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@GUID", linkingObj.GUID),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedBusinessGUID", linkingObj.LinkedBusinessGUID),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@BranchName", linkingObj.BranchName, 255),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@StreetAddress", linkingObj.StreetAddress, 255),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@Postcode", linkingObj.Postcode, 6),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@Suburb", linkingObj.Suburb, 50),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@State", linkingObj.State, 3),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@WorkPhone", linkingObj.WorkPhone, 50),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@Email", linkingObj.Email, 50),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@Fax", linkingObj.FaxNumber, 50),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@Note", linkingObj.Note, 255),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@ApptBookColor", linkingObj.ApptBookColor),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsDefault", linkingObj.IsDefault),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedCreatedGUID", linkingObj.LinkedCreatedGUID),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedDeletedGUID", linkingObj.LinkedDeletedGUID),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@CreatedDate", linkingObj.RecordCreatedDate),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@DeletedDate", linkingObj.DeletedDate),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@UpdatedDate", linkingObj.UpdatedDate),
+                SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedUpdatedGUID", linkingObj.LinkedUpdatedGUID),
+                newExternalBusinessAddressGuidOut
             };
         }
 

@@ -83,10 +83,10 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             try
             {
 
-                SqlParameter externalSecurityUserGUIDOut = new SqlParameter("@NewExternalBusinessGUID", System.Data.SqlDbType.UniqueIdentifier);
-                externalSecurityUserGUIDOut.Direction = System.Data.ParameterDirection.Output;
+                SqlParameter newExternalBusinessGuidOut = new SqlParameter("@NewExternalBusinessGUID", System.Data.SqlDbType.UniqueIdentifier);
+                newExternalBusinessGuidOut.Direction = System.Data.ParameterDirection.Output;
 
-                SqlParameter[] paramObjs = CreateLinkingParameters(business, externalSecurityUserGUIDOut);
+                SqlParameter[] paramObjs = CreateLinkingParameters(business, newExternalBusinessGuidOut);
                 if (paramObjs != null && paramObjs.Length > 0)
                 {
                     var storeName = "sp_UpdateMedinetBusiness";
@@ -99,13 +99,13 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                         DatabaseConnectionManagement.IsWorkingWithPracnet,
                         storeName,
                         DatabaseConnectionManagement.PracnetDatabaseHelper,
-                        DatabaseConnectionManagement.MedinetDatabaseHelper, paramObjs, externalSecurityUserGUIDOut);
+                        DatabaseConnectionManagement.MedinetDatabaseHelper, paramObjs, newExternalBusinessGuidOut);
 
-                    if (externalSecurityUserGUIDOut.Value != null)
+                    if (newExternalBusinessGuidOut.Value != null)
                     {
                         Guid retVal = Guid.Empty;
 
-                        if (Guid.TryParse(externalSecurityUserGUIDOut.Value.ToString().Trim(), out retVal) == true)
+                        if (Guid.TryParse(newExternalBusinessGuidOut.Value.ToString().Trim(), out retVal) == true)
                         {
                             string query = string.Empty;
                             if(DatabaseConnectionManagement.IsWorkingWithPracnet)
@@ -130,7 +130,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             }
         }
 
-        private SqlParameter[] CreateLinkingParameters(ILinkingBusiness linkingObj, SqlParameter externalSecurityUserGuidOut)
+        private SqlParameter[] CreateLinkingParameters(ILinkingBusiness linkingObj, SqlParameter newExternalBusinessGuidOut)
         {
             if (linkingObj == null)
                 return null;
@@ -150,7 +150,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                                     SqlStoreProcedureCommonMethods.CreateSqlParameter("@ClinicCode", linkingObj.ClinicCode, 4),
                                     SqlStoreProcedureCommonMethods.CreateSqlParameter("@UpdatedDate", linkingObj.UpdatedDate),
                                     SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedUpdatedGUID", linkingObj.LinkedUpdatedGUID),
-                                        externalSecurityUserGuidOut
+                                        newExternalBusinessGuidOut
                                 };
         }
     }

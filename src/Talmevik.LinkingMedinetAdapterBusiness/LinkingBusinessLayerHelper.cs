@@ -6,7 +6,7 @@ using Talmevik.LinkingMedinetAdapterCore;
 namespace Talmevik.LinkingMedinetAdapterBusiness {
     public class LinkingBusinessLayerHelper {
 
-        public static void UpdateLinkingRecordDatabase(bool fromPracnet, string updatePatientStoreName, DatabaseHelper pracnetDatabaseHelper, DatabaseHelper medinetDatabaseHelper, SqlParameter[] paramObjs, SqlParameter patientUrNoOut)
+        public static void UpdateLinkingRecordDatabase(bool fromPracnet, string updateStoreName, DatabaseHelper pracnetDatabaseHelper, DatabaseHelper medinetDatabaseHelper, SqlParameter[] paramObjs, SqlParameter newLinkedObjectGuidOut)
         {
             if (pracnetDatabaseHelper == null)
             {
@@ -24,11 +24,11 @@ namespace Talmevik.LinkingMedinetAdapterBusiness {
 
             if (fromPracnet)
             {
-                medinetDatabaseHelper.ExecNonQueryProc(updatePatientStoreName, paramObjs);
+                medinetDatabaseHelper.ExecNonQueryProc(updateStoreName, paramObjs);
             }
             else
             {
-                pracnetDatabaseHelper.ExecNonQueryProc(updatePatientStoreName, paramObjs);
+                pracnetDatabaseHelper.ExecNonQueryProc(updateStoreName, paramObjs);
             }
         }
     }

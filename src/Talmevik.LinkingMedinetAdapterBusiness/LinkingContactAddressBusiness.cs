@@ -42,11 +42,11 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             try
             {
                 // Create output parameter
-                var externalSecurityUserGuidOut = new SqlParameter("@NewLinkedObjectGUID", System.Data.SqlDbType.UniqueIdentifier)
+                var newLinkedObjectGuidOut = new SqlParameter("@NewLinkedObjectGUID", System.Data.SqlDbType.UniqueIdentifier)
                                                       {
                                                           Direction = System.Data.ParameterDirection.Output
                                                       };
-                SqlParameter[] linkingParameters = CreateLinkingParameters(contactAddress, externalSecurityUserGuidOut);
+                SqlParameter[] linkingParameters = CreateLinkingParameters(contactAddress, newLinkedObjectGuidOut);
                 if (linkingParameters != null && linkingParameters.Length > 0)
                 {
                     string storeProcedureName = "sp_UpdateMedinetContactAddress";
@@ -57,12 +57,12 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                                                                            , storeProcedureName, DatabaseConnectionManagement.PracnetDatabaseHelper
                                                                            , DatabaseConnectionManagement.MedinetDatabaseHelper,
                                                                            linkingParameters
-                                                                           , externalSecurityUserGuidOut);
+                                                                           , newLinkedObjectGuidOut);
                     // Check if a new linking record guid was returned and update the external system with the linked object's guid
-                    if (externalSecurityUserGuidOut.Value != null)
+                    if (newLinkedObjectGuidOut.Value != null)
                     {
                         Guid result = Guid.Empty;
-                        if (Guid.TryParse(externalSecurityUserGuidOut.Value.ToString().Trim(), out result))
+                        if (Guid.TryParse(newLinkedObjectGuidOut.Value.ToString().Trim(), out result))
                         {
                             string query = string.Empty;
                             if (DatabaseConnectionManagement.IsWorkingWithPracnet)
@@ -104,9 +104,9 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
         /// Creates the string paramters.
         /// </summary>
         /// <param name="linkingObj">The linking obj.</param>
-        /// <param name="externalSecurityUserGuidOut">The new linked object GUID out.</param>
+        /// <param name="newLinkedObjectGuidOut">The new linked object GUID out.</param>
         /// <returns></returns>
-        private SqlParameter[] CreateLinkingParameters(ILinkingContactAddress linkingObj, SqlParameter externalSecurityUserGuidOut)
+        private SqlParameter[] CreateLinkingParameters(ILinkingContactAddress linkingObj, SqlParameter newLinkedObjectGuidOut)
         {
             if (linkingObj == null)
                 return null;
@@ -127,7 +127,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                                 SqlStoreProcedureCommonMethods.CreateSqlParameter("@DeletedDate", linkingObj.DeletedDate),
                                 SqlStoreProcedureCommonMethods.CreateSqlParameter("@UpdatedDate", linkingObj.UpdatedDate),
                                 SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedUpdatedGUID", linkingObj.LinkedUpdatedGUID),
-                                externalSecurityUserGuidOut
+                                newLinkedObjectGuidOut
                             };
         }
         #endregion

@@ -236,7 +236,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
 
         #region Methods
 
-        private SqlParameter[] CreateLinkingParameters(ILinkingDoctorLocation linkingObj, SqlParameter externalSecurityUserGuidOut)
+        private SqlParameter[] CreateLinkingParameters(ILinkingDoctorLocation linkingObj, SqlParameter externalDoctorLocationGuidOut)
         {
             if (linkingObj == null)
             {
@@ -262,7 +262,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                            SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedDeletedGUID", linkingObj.LinkedDeletedGUID),
                            SqlStoreProcedureCommonMethods.CreateSqlParameter("@UpdatedDate", linkingObj.UpdatedDate),
                            SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedUpdatedGUID", linkingObj.LinkedUpdatedGUID),
-                           externalSecurityUserGuidOut
+                           externalDoctorLocationGuidOut
                        };
         }
 

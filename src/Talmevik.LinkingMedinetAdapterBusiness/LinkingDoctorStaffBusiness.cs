@@ -321,9 +321,9 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
         {
             try
             {
-                SqlParameter externalSecurityUserGuidOut = new SqlParameter("@NewExternalContactGUID", SqlDbType.UniqueIdentifier);
-                externalSecurityUserGuidOut.Direction = ParameterDirection.Output;
-                SqlParameter[] parameters = CreateLinkingParameters(doctorStaff, externalSecurityUserGuidOut);
+                SqlParameter newExternalContactGuidOut = new SqlParameter("@NewExternalContactGUID", SqlDbType.UniqueIdentifier);
+                newExternalContactGuidOut.Direction = ParameterDirection.Output;
+                SqlParameter[] parameters = CreateLinkingParameters(doctorStaff, newExternalContactGuidOut);
                 if (parameters != null && parameters.Length > 0)
                 {
                     string spName = "sp_UpdateMedinetDoctorStaff";
@@ -332,13 +332,13 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                         spName = "sp_UpdatePracnetDoctorStaff";
                     }
                     LinkingBusinessLayerHelper.UpdateLinkingRecordDatabase(DatabaseConnectionManagement.IsWorkingWithPracnet, spName,
-                                                DatabaseConnectionManagement.PracnetDatabaseHelper, DatabaseConnectionManagement.MedinetDatabaseHelper, parameters, externalSecurityUserGuidOut);
+                                                DatabaseConnectionManagement.PracnetDatabaseHelper, DatabaseConnectionManagement.MedinetDatabaseHelper, parameters, newExternalContactGuidOut);
                     
                     // Update external id
-                    if (externalSecurityUserGuidOut.Value != null)
+                    if (newExternalContactGuidOut.Value != null)
                     {
                         Guid retrievedGuid = Guid.Empty;
-                        if (Guid.TryParse(externalSecurityUserGuidOut.Value.ToString().Trim(), out retrievedGuid))
+                        if (Guid.TryParse(newExternalContactGuidOut.Value.ToString().Trim(), out retrievedGuid))
                         {
                             string updateExternalIdQuery = string.Empty;
                             if (DatabaseConnectionManagement.IsWorkingWithPracnet)
@@ -365,7 +365,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
         #endregion
 
         #region Private Methods
-        private SqlParameter[] CreateLinkingParameters(ILinkingDoctorStaff linkingObj, SqlParameter externalSecurityUserGuidOut)
+        private SqlParameter[] CreateLinkingParameters(ILinkingDoctorStaff linkingObj, SqlParameter newExternalContactGuidOut)
         {
 
             if (linkingObj == null)
@@ -452,7 +452,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             parameters[61] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ClinicStaff", linkingObj.EmpInternalProvider);
 
             
-            parameters[62] = externalSecurityUserGuidOut;
+            parameters[62] = newExternalContactGuidOut;
             return parameters;
         }
 

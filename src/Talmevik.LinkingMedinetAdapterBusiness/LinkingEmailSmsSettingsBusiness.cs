@@ -27,16 +27,16 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
         {
             try
             {
-                var updateScriptMedinet = string.Empty;
+                var updateScript = string.Empty;
                 if (DatabaseConnectionManagement.IsWorkingWithPracnet)
                 {
-                    updateScriptMedinet = GenerateUpdateMedinetEmailSmsSettingsScript(SMSUserName, SMSPassword, SMSUseProxy, SMSProxyHostname, SMSProxyPort, SMSProxyUseDefaultCredentials, SMSProxyUsername, SMSProxyPassword, SMSProxyDomain, EmailServer, EmailServerPort, EmailSender, EmailPassword, EmailTitle, EmailReply, DisplayEmailSender, EmailUseSSL, EmailUseDefaultCredentials, EmailShowOnMainScreen, MaxSizeOfAttach);
-                    DatabaseConnectionManagement.MedinetDatabaseHelper.ExecNonQuery(updateScriptMedinet);
+                    updateScript = GenerateUpdateMedinetEmailSmsSettingsScript(SMSUserName, SMSPassword, SMSUseProxy, SMSProxyHostname, SMSProxyPort, SMSProxyUseDefaultCredentials, SMSProxyUsername, SMSProxyPassword, SMSProxyDomain, EmailServer, EmailServerPort, EmailSender, EmailPassword, EmailTitle, EmailReply, DisplayEmailSender, EmailUseSSL, EmailUseDefaultCredentials, EmailShowOnMainScreen, MaxSizeOfAttach);
+                    DatabaseConnectionManagement.MedinetDatabaseHelper.ExecNonQuery(updateScript);
                 }
                 else
                 {
-                    updateScriptMedinet = GenerateUpdatePracnetEmailSmsSettingsScript(SMSUserName, SMSPassword, SMSUseProxy, SMSProxyHostname, SMSProxyPort, SMSProxyUseDefaultCredentials, SMSProxyUsername, SMSProxyPassword, SMSProxyDomain, EmailServer, EmailServerPort, EmailSender, EmailPassword, EmailTitle, EmailReply, DisplayEmailSender, EmailUseSSL, EmailUseDefaultCredentials, EmailShowOnMainScreen, MaxSizeOfAttach);
-                    DatabaseConnectionManagement.PracnetDatabaseHelper.ExecNonQuery(updateScriptMedinet);
+                    updateScript = GenerateUpdatePracnetEmailSmsSettingsScript(SMSUserName, SMSPassword, SMSUseProxy, SMSProxyHostname, SMSProxyPort, SMSProxyUseDefaultCredentials, SMSProxyUsername, SMSProxyPassword, SMSProxyDomain, EmailServer, EmailServerPort, EmailSender, EmailPassword, EmailTitle, EmailReply, DisplayEmailSender, EmailUseSSL, EmailUseDefaultCredentials, EmailShowOnMainScreen, MaxSizeOfAttach);
+                    DatabaseConnectionManagement.PracnetDatabaseHelper.ExecNonQuery(updateScript);
                 }
                 return true;
             }

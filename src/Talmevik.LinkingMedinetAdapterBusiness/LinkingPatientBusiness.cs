@@ -541,10 +541,10 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
 
             try
             {
-                SqlParameter patientUrNoOut = new SqlParameter("@NewExternalContactGUID", SqlDbType.UniqueIdentifier);
-                patientUrNoOut.Direction = ParameterDirection.Output;
+                SqlParameter newExternalContactGuidOut = new SqlParameter("@NewExternalContactGUID", SqlDbType.UniqueIdentifier);
+                newExternalContactGuidOut.Direction = ParameterDirection.Output;
 
-                var sqlParams = this.CreateLinkingParameters(patient, patientUrNoOut);
+                var sqlParams = this.CreateLinkingParameters(patient, newExternalContactGuidOut);
                 if (sqlParams != null && sqlParams.Length > 0)
                 {
                     string updateStoreProceName = "sp_UpdateMedinetPatient";
@@ -557,12 +557,12 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                                                                 DatabaseConnectionManagement.PracnetDatabaseHelper,
                                                                 DatabaseConnectionManagement.MedinetDatabaseHelper,
                                                                 sqlParams,
-                                                                patientUrNoOut);
+                                                                newExternalContactGuidOut);
 
-                    if (patientUrNoOut.Value != null)
+                    if (newExternalContactGuidOut.Value != null)
                     {
                         Guid oNewPatientGuid = Guid.Empty;
-                        if (Guid.TryParse(patientUrNoOut.Value.ToString().Trim(), out oNewPatientGuid))
+                        if (Guid.TryParse(newExternalContactGuidOut.Value.ToString().Trim(), out oNewPatientGuid))
                         {
                             string updateexternalIdQuery = string.Empty;
                             if (DatabaseConnectionManagement.IsWorkingWithPracnet)
@@ -752,7 +752,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 DatabaseHelper pracnetDatabaseHelper,
                 DatabaseHelper medinetDatabaseHelper,
                 SqlParameter[] paramObjs,
-                SqlParameter patientUrNoOut)
+                SqlParameter newLinkedObjectGuidOut)
         {
             if (pracnetDatabaseHelper == null)
             {

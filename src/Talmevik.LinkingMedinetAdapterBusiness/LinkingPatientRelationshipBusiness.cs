@@ -106,7 +106,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                     {
                         storeName = "sp_UpdatePracnetPatientRelationship";
                     }
-                    UpdatePatientDatabase(DatabaseConnectionManagement.IsWorkingWithPracnet, storeName,
+                    UpdateLinkingRecordDatabase(DatabaseConnectionManagement.IsWorkingWithPracnet, storeName,
                                           DatabaseConnectionManagement.PracnetDatabaseHelper,
                                           DatabaseConnectionManagement.MedinetDatabaseHelper, paramObjs, newLinkedObjectGUIDOut);
 
@@ -172,10 +172,10 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                                        };
         }
 
-        private bool UpdatePatientDatabase(bool fromPracnet, string updatePatientStoreName,
+        private bool UpdateLinkingRecordDatabase(bool fromPracnet, string updateStoreName,
                                               Talmevik.LinkingMedinetAdapterCore.DatabaseHelper pracnetDatabaseHelper,
                                               Talmevik.LinkingMedinetAdapterCore.DatabaseHelper medinetDatabaseHelper,
-                                              SqlParameter[] paramObjs, SqlParameter patientUrNoOut)
+                                              SqlParameter[] paramObjs, SqlParameter newLinkedObjectGuidOut)
         {
             if (pracnetDatabaseHelper == null)
             {
@@ -192,11 +192,11 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
 
             if (fromPracnet)
             {
-                medinetDatabaseHelper.ExecNonQueryProc(updatePatientStoreName, paramObjs);
+                medinetDatabaseHelper.ExecNonQueryProc(updateStoreName, paramObjs);
             }
             else
             {
-                pracnetDatabaseHelper.ExecNonQueryProc(updatePatientStoreName, paramObjs);
+                pracnetDatabaseHelper.ExecNonQueryProc(updateStoreName, paramObjs);
             }
 
             return true;

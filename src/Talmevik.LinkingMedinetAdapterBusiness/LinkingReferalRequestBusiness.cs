@@ -154,7 +154,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                     {
                         procedureName = "sp_UpdatePracnetReferalRequest";
                     }
-                    UpdatePatientDatabase(DatabaseConnectionManagement.IsWorkingWithPracnet,
+                    UpdateLinkingRecordDatabase(DatabaseConnectionManagement.IsWorkingWithPracnet,
                                           procedureName,
                                           DatabaseConnectionManagement.PracnetDatabaseHelper,
                                           DatabaseConnectionManagement.MedinetDatabaseHelper,
@@ -234,7 +234,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                             {
                                 procedureName = "sp_UpdatePracnetReferalRequest";
                             }
-                            UpdatePatientDatabase(DatabaseConnectionManagement.IsWorkingWithPracnet,
+                            UpdateLinkingRecordDatabase(DatabaseConnectionManagement.IsWorkingWithPracnet,
                                                   procedureName,
                                                   DatabaseConnectionManagement.PracnetDatabaseHelper,
                                                   DatabaseConnectionManagement.MedinetDatabaseHelper,
@@ -472,12 +472,12 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             return "";
         }
 
-        private bool UpdatePatientDatabase(bool fromPracnet,
-                                           string updatePatientStoreName,
+        private bool UpdateLinkingRecordDatabase(bool fromPracnet,
+                                           string updateStoreName,
                                            DatabaseHelper pracnetDatabaseHelper,
                                            DatabaseHelper medinetDatabaseHelper,
                                            SqlParameter[] paramObjs,
-                                           SqlParameter patientUrNoOut)
+                                           SqlParameter newLinkedObjectGuidOut)
         {
             if (pracnetDatabaseHelper == null)
             {
@@ -494,11 +494,11 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
 
             if (fromPracnet)
             {
-                medinetDatabaseHelper.ExecNonQueryProc(updatePatientStoreName, paramObjs);
+                medinetDatabaseHelper.ExecNonQueryProc(updateStoreName, paramObjs);
             }
             else
             {
-                pracnetDatabaseHelper.ExecNonQueryProc(updatePatientStoreName, paramObjs);
+                pracnetDatabaseHelper.ExecNonQueryProc(updateStoreName, paramObjs);
             }
 
             return true;

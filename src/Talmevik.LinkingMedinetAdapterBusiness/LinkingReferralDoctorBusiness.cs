@@ -271,21 +271,21 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
         {
             try
             {
-                var externalSecurityUserGuidOut = new SqlParameter("@NewLinkedObjectGUID", SqlDbType.UniqueIdentifier)
+                var newLinkedObjectGuidOut = new SqlParameter("@NewLinkedObjectGUID", SqlDbType.UniqueIdentifier)
                 {
                     Direction = ParameterDirection.Output
                 };
-                SqlParameter[] parameters = CreateLinkingParameters(referralDoctor, externalSecurityUserGuidOut);
+                SqlParameter[] parameters = CreateLinkingParameters(referralDoctor, newLinkedObjectGuidOut);
                 if (parameters != null && parameters.Length > 0)
                 {
                     string strSP = DatabaseConnectionManagement.IsWorkingWithPracnet ? "sp_UpdateMedinetReferralDoctor" : "sp_UpdatePracnetReferralDoctor";
                     LinkingBusinessLayerHelper.UpdateLinkingRecordDatabase(DatabaseConnectionManagement.IsWorkingWithPracnet, strSP,
-                                          DatabaseConnectionManagement.PracnetDatabaseHelper, DatabaseConnectionManagement.MedinetDatabaseHelper, parameters, externalSecurityUserGuidOut);
+                                          DatabaseConnectionManagement.PracnetDatabaseHelper, DatabaseConnectionManagement.MedinetDatabaseHelper, parameters, newLinkedObjectGuidOut);
 
-                    if (externalSecurityUserGuidOut.Value != null)
+                    if (newLinkedObjectGuidOut.Value != null)
                     {
                         Guid id = Guid.Empty;
-                        if (Guid.TryParse(externalSecurityUserGuidOut.Value.ToString().Trim(), out id))
+                        if (Guid.TryParse(newLinkedObjectGuidOut.Value.ToString().Trim(), out id))
                         {
                             string strQuery = string.Empty;
                             if (DatabaseConnectionManagement.IsWorkingWithPracnet)
@@ -310,7 +310,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             }
         }
 
-        private SqlParameter[] CreateLinkingParameters(ILinkingReferralDoctor linkingObj, SqlParameter externalSecurityUserGuidOut)
+        private SqlParameter[] CreateLinkingParameters(ILinkingReferralDoctor linkingObj, SqlParameter newLinkedObjectGuidOut)
         {
             if (linkingObj == null)
             {
@@ -386,7 +386,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             parameterArray[0x36] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ProviderTypeCode", linkingObj.ProviderTypeCode, 5);
             parameterArray[0x37] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ServiceType", linkingObj.ServiceType, 0xff);
             parameterArray[0x38] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ExternalID", linkingObj.RefDocExternalID, 0xff);
-            parameterArray[0x39] = externalSecurityUserGuidOut;
+            parameterArray[0x39] = newLinkedObjectGuidOut;
             parameterArray[0x3a] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedAttentionGUID", linkingObj.LinkedAttentionGUID);
             return parameterArray;
         }

@@ -180,7 +180,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                     sqlStoreProcedureName = "sp_UpdatePracnetUserPatient";
                 }
 
-                UpdatePatientDatabase(DatabaseConnectionManagement.IsWorkingWithPracnet, sqlStoreProcedureName, DatabaseConnectionManagement.PracnetDatabaseHelper, DatabaseConnectionManagement.MedinetDatabaseHelper, paramObjs, newLinkedObjectGuidOut);
+                UpdateLinkingRecordDatabase(DatabaseConnectionManagement.IsWorkingWithPracnet, sqlStoreProcedureName, DatabaseConnectionManagement.PracnetDatabaseHelper, DatabaseConnectionManagement.MedinetDatabaseHelper, paramObjs, newLinkedObjectGuidOut);
 
                 // Update the new id of the linked object.
                 if (newLinkedObjectGuidOut.Value != null)
@@ -241,13 +241,13 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
         /// Execute the stored procedure that updates the linked record
         /// </summary>
         /// <param name="fromPracnet">Determine which one will be changed</param>
-        /// <param name="updatePatientStoreName">stored procedure</param>
+        /// <param name="updateStoreName">stored procedure</param>
         /// <param name="pracnetDatabaseHelper">Pracnet database helper</param>
         /// <param name="medinetDatabaseHelper">Medinet database helper</param>
         /// <param name="paramObjs">SQL parameters</param>
-        /// <param name="patientUrNoOut">Output parameter</param>
+        /// <param name="newLinkedObjectGuidOut">Output parameter</param>
         /// <returns>True when the stored procedure was executed</returns>
-        private bool UpdatePatientDatabase(bool fromPracnet, string updatePatientStoreName, DatabaseHelper pracnetDatabaseHelper, DatabaseHelper medinetDatabaseHelper, SqlParameter[] paramObjs, SqlParameter patientUrNoOut)
+        private bool UpdateLinkingRecordDatabase(bool fromPracnet, string updateStoreName, DatabaseHelper pracnetDatabaseHelper, DatabaseHelper medinetDatabaseHelper, SqlParameter[] paramObjs, SqlParameter newLinkedObjectGuidOut)
         {
             if (pracnetDatabaseHelper == null)
             {
@@ -268,12 +268,12 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             if (fromPracnet)
             {
                 // 1. Update Patient in Medinet databases
-                medinetDatabaseHelper.ExecNonQueryProc(updatePatientStoreName, paramObjs);
+                medinetDatabaseHelper.ExecNonQueryProc(updateStoreName, paramObjs);
             }
             else
             {
                 // 1. Update Patient in Pracnet databases
-                pracnetDatabaseHelper.ExecNonQueryProc(updatePatientStoreName, paramObjs);
+                pracnetDatabaseHelper.ExecNonQueryProc(updateStoreName, paramObjs);
             }
             return true;
         }
