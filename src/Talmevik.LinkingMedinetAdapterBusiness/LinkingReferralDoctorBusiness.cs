@@ -21,8 +21,8 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
         public static int nCount = 0;
         #region ILinkingReferralDoctorBusiness Members
 
-        public bool LinkReferralDoctorInfo(Talmevik.LinkingMedinetAdapterContracts.DataContracts.ILinkingReferralDoctor pracnetObj,
-            Talmevik.LinkingMedinetAdapterContracts.DataContracts.ILinkingReferralDoctor medinetObj, bool replaceByPracnet)        
+        public bool LinkReferralDoctorInfo(ILinkingReferralDoctor pracnetObj,
+            ILinkingReferralDoctor medinetObj, bool replaceByPracnet)        
         {
             if (pracnetObj == null || medinetObj == null)
             {
@@ -318,12 +318,12 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             }
 
             SqlParameter[] parameterArray = new SqlParameter[59];
-            parameterArray[0] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkCode", linkingObj.LinkCode, 0x1);
+            parameterArray[0] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkCode", linkingObj.LinkCode, 1);
             parameterArray[1] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedContactGUID", linkingObj.LinkedContactGUID);
             parameterArray[2] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ABN", linkingObj.ABN, 20);
             parameterArray[3] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ACN", linkingObj.ACN, 20);
-            parameterArray[4] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Address1", linkingObj.Address1, 0xff);
-            parameterArray[5] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Address2", linkingObj.Address2, 0xff);
+            parameterArray[4] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Address1", linkingObj.Address1, 255);
+            parameterArray[5] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Address2", linkingObj.Address2, 255);
             parameterArray[6] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@CreatedDate", linkingObj.RecordCreatedDate);
             parameterArray[7] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedCreatedGUID", linkingObj.LinkedCreatedGUID);
             parameterArray[8] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@DeletedDate", linkingObj.DeletedDate);
@@ -331,7 +331,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             parameterArray[10] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@DOB", linkingObj.ContactDOB);
             parameterArray[11] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@DOBAccuracyCode", linkingObj.ContactDOBAccuracyCode, 3);
             parameterArray[12] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Email", linkingObj.Email, 50);
-            parameterArray[13] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@EmergencyContact", linkingObj.EmergencyContact, 0xff);
+            parameterArray[13] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@EmergencyContact", linkingObj.EmergencyContact, 255);
             parameterArray[14] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Fax", linkingObj.FaxNumber, 50);
             parameterArray[15] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@FirstName", linkingObj.FirstName, 100);
             parameterArray[16] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Gender", linkingObj.Gender, 50);
@@ -345,27 +345,27 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             parameterArray[24] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@KnownAs", linkingObj.KnownAs, 50);
             parameterArray[25] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MiddleName", linkingObj.MiddleName, 30);
             parameterArray[26] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Mobile", linkingObj.Mobile, 50);
-            parameterArray[27] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Note", linkingObj.Note, 0xfa0);
-            parameterArray[28] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Occupation", linkingObj.Occupation, 0xff);
+            parameterArray[27] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Note", linkingObj.Note, 4000);
+            parameterArray[28] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Occupation", linkingObj.Occupation, 255);
             if (linkingObj.MASameAddress && DatabaseConnectionManagement.IsWorkingWithPracnet)
             {
-                parameterArray[29] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MAddress1", linkingObj.Address1, 0xff);
-                parameterArray[30] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MAddress2", linkingObj.Address2, 0xff);
+                parameterArray[29] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MAddress1", linkingObj.Address1, 255);
+                parameterArray[30] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MAddress2", linkingObj.Address2, 255);
                 parameterArray[31] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MPostcode", linkingObj.Postcode, 6);
                 parameterArray[32] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MState", linkingObj.State, 50);
                 parameterArray[33] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MSuburb", linkingObj.Suburb, 50);
             }
             else
             {
-                parameterArray[29] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MAddress1", linkingObj.MAddress1, 0xff);
-                parameterArray[30] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MAddress2", linkingObj.MAddress2, 0xff);
+                parameterArray[29] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MAddress1", linkingObj.MAddress1, 255);
+                parameterArray[30] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MAddress2", linkingObj.MAddress2, 255);
                 parameterArray[31] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MPostcode", linkingObj.MPostcode, 6);
                 parameterArray[32] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MState", linkingObj.MState, 50);
                 parameterArray[33] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MSuburb", linkingObj.MSuburb, 50);
             }
             parameterArray[34] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Postcode", linkingObj.Postcode, 6);
             parameterArray[35] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@PreferredName", linkingObj.PreferredName, 50);
-            parameterArray[36] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ResidentialAddressType", linkingObj.ResidentialAddressType, 0xff);
+            parameterArray[36] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ResidentialAddressType", linkingObj.ResidentialAddressType, 255);
             parameterArray[37] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@State", linkingObj.State, 50);
             parameterArray[38] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Suburb", linkingObj.Suburb, 50);
             parameterArray[39] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Surname", linkingObj.ContactSurname, 100);
@@ -374,20 +374,20 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             parameterArray[42] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedUpdatedGUID", linkingObj.LinkedUpdatedGUID);
             parameterArray[43] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@WorkPhone", linkingObj.WorkPhone, 50);
             parameterArray[44] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ContactGUID", linkingObj.ContactGUID);
-            parameterArray[0x2d] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ProviderNum", linkingObj.ProviderNum, 8);
-            parameterArray[0x2e] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@UsePathologyStdForm", linkingObj.UsePathologyStdForm);
-            parameterArray[0x2f] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@UseCytologyStdForm", linkingObj.UseCytologyStdForm);
-            parameterArray[0x30] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Speciality", linkingObj.Speciality, 0xff);
-            parameterArray[0x31] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Type", linkingObj.ContactType);
-            parameterArray[50] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MessagingID", linkingObj.RefDocMessagingID, 0xff);
-            parameterArray[0x33] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HealthLinkId", linkingObj.HealthLinkId, 0xff);
-            parameterArray[0x34] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HPINumber", linkingObj.HPINumber, 0x10);
-            parameterArray[0x35] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@GroupId", linkingObj.GroupId);
-            parameterArray[0x36] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ProviderTypeCode", linkingObj.ProviderTypeCode, 5);
-            parameterArray[0x37] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ServiceType", linkingObj.ServiceType, 0xff);
-            parameterArray[0x38] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ExternalID", linkingObj.RefDocExternalID, 0xff);
-            parameterArray[0x39] = newLinkedObjectGuidOut;
-            parameterArray[0x3a] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedAttentionGUID", linkingObj.LinkedAttentionGUID);
+            parameterArray[45] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ProviderNum", linkingObj.ProviderNum, 8);
+            parameterArray[46] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@UsePathologyStdForm", linkingObj.UsePathologyStdForm);
+            parameterArray[47] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@UseCytologyStdForm", linkingObj.UseCytologyStdForm);
+            parameterArray[48] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Speciality", linkingObj.Speciality, 255);
+            parameterArray[49] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Type", linkingObj.ContactType);
+            parameterArray[50] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MessagingID", linkingObj.RefDocMessagingID, 255);
+            parameterArray[51] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HealthLinkId", linkingObj.HealthLinkId, 255);
+            parameterArray[52] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HPINumber", linkingObj.HPINumber, 16);
+            parameterArray[53] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@GroupId", linkingObj.GroupId);
+            parameterArray[54] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ProviderTypeCode", linkingObj.ProviderTypeCode, 5);
+            parameterArray[55] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ServiceType", linkingObj.ServiceType, 255);
+            parameterArray[56] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@ExternalID", linkingObj.RefDocExternalID, 255);
+            parameterArray[57] = newLinkedObjectGuidOut;
+            parameterArray[58] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@LinkedAttentionGUID", linkingObj.LinkedAttentionGUID);
             return parameterArray;
         }
 
