@@ -19,11 +19,10 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 using var reader = DatabaseConnectionManagement.PracnetDatabaseHelper.ExecDataReader(pracnetQuery);
                 while (reader.Read())
                 {
-                    var row = reader;
                     var itemView = new LinkingMedicareItemViewDto
                     {
-                        ItemNum = row["ItemNum"] == DBNull.Value ? null : row["ItemNum"].ToString(),
-                        Description = row["Description"] == DBNull.Value ? null : row["Description"].ToString()
+                        ItemNum = reader["ItemNum"] == DBNull.Value ? null : reader["ItemNum"].ToString(),
+                        Description = reader["Description"] == DBNull.Value ? null : reader["Description"].ToString()
                     };
                     itemViews.Add(itemView);
                 }

@@ -372,14 +372,14 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 medinetPatient.Medicare_ = MedicareNum;
 
                 //Medicare Ref Number or Medicare Card Order. ( Byte in Medinet and Char(1) in Pracnet)
-                var MedicareRefNum = DatabaseConnectionManagement.MixValue((object)pracnetPatient.MedicareRefNum, (object)medinetPatient.Medicare_Order, replaceByPracnet);
+                var MedicareRefNum = DatabaseConnectionManagement.MixValue(pracnetPatient.MedicareRefNum, medinetPatient.Medicare_Order, replaceByPracnet);
                 pracnetPatient.MedicareRefNum = MedicareRefNum != null ? MedicareRefNum.ToString() : null;
 
                 medinetPatient.Medicare_Order = null;
                 if (!string.IsNullOrEmpty(pracnetPatient.MedicareRefNum))
                 {
                     short oShort = 0;
-                    if (short.TryParse(pracnetPatient.MedicareRefNum.ToString(), out oShort))
+                    if (short.TryParse(pracnetPatient.MedicareRefNum, out oShort))
                     {
                         medinetPatient.Medicare_Order = oShort;
                     }
@@ -622,8 +622,8 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
             parameters[17] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@HomePhone", linkingObj.HomePhone, 50);
             parameters[18] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@Aboriginal", linkingObj.Aboriginal);
             parameters[19] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsECEqualsNOK", linkingObj.IsECEqualsNOK);
-            parameters[20] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsEmailAcceptable", linkingObj.IsEmailAcceptable); ;
-            parameters[21] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MASameAddress", linkingObj.MASameAddress); ;
+            parameters[20] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsEmailAcceptable", linkingObj.IsEmailAcceptable);
+            parameters[21] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@MASameAddress", linkingObj.MASameAddress);
             parameters[22] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsSMSAcceptable", linkingObj.IsSMSAcceptable);
             parameters[23] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@IsTSI", linkingObj.IsTSI);
             parameters[24] = SqlStoreProcedureCommonMethods.CreateSqlParameter("@KnownAs", linkingObj.KnownAs, 50);

@@ -189,7 +189,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
         {
             try
             {
-                var patient = (DatabaseConnectionManagement.PracnetContext.Contacts.OfType<Patient>())
+                var patient = DatabaseConnectionManagement.PracnetContext.Contacts.OfType<Patient>()
                                .FirstOrDefault(x => x.GUID == patientGUID);
 
                 if (patient != null)

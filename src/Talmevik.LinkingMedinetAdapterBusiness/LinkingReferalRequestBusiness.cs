@@ -54,13 +54,13 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 var refPeriod = DatabaseConnectionManagement.MixValue(pracnetRefDb.ReferralPeriod, medinetRefDb.ReferralPeriod, replaceByPracnet);
                 pracnetRefDb.ReferralPeriod = GetReferralPeriod(refPeriod);
                 medinetRefDb.ReferralPeriod = GetReferralPeriod(refPeriod, false);
-                var isDefault = DatabaseConnectionManagement.MixValue((object)pracnetRefDb.IsDefault, (object)medinetRefDb.DefaultUse, replaceByPracnet) as bool?;
+                var isDefault = DatabaseConnectionManagement.MixValue(pracnetRefDb.IsDefault, medinetRefDb.DefaultUse, replaceByPracnet) as bool?;
                 pracnetRefDb.IsDefault = isDefault.Value;
                 medinetRefDb.DefaultUse = isDefault.Value;
-                var firstVisit = DatabaseConnectionManagement.MixValue((object)pracnetObj.FirstVisit, (object)medinetObj.FirstVisit, replaceByPracnet) as DateTime?;
+                var firstVisit = DatabaseConnectionManagement.MixValue(pracnetObj.FirstVisit, medinetObj.FirstVisit, replaceByPracnet) as DateTime?;
                 pracnetRefDb.FirstVisitDate = firstVisit;
                 medinetRefDb.FirstVisit = firstVisit;
-                var isGP = DatabaseConnectionManagement.MixValue((object)pracnetObj.IsGP, (object)medinetObj.IsGP, replaceByPracnet) as bool?;
+                var isGP = DatabaseConnectionManagement.MixValue(pracnetObj.IsGP, medinetObj.IsGP, replaceByPracnet) as bool?;
                 pracnetRefDb.IsGP = isGP.Value;
                 medinetRefDb.IsGP = isGP.Value;
 

@@ -167,8 +167,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 if (!string.IsNullOrEmpty(investigationDetail.ImportedCertificatePath)
                     && File.Exists(investigationDetail.ImportedCertificatePath))
                 {
-                    List<string> certs = new List<string>();
-                    certs = GetCerts(investigationDetail.ImportedCertificatePath, investigationDetail.CertPassword);
+                    List<string> certs = GetCerts(investigationDetail.ImportedCertificatePath, investigationDetail.CertPassword);
                     if (certs.Count <= 0)
                     {
                         throw new Exception("ConvertOldConfig2NewConfig: Certificate file and password is not matching.");

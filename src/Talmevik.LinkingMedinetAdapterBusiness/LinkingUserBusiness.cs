@@ -118,7 +118,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 medinetUser.user_description = description;
 
                 var accessPatientsType = DatabaseConnectionManagement.MixValue(
-                    (object)pracnetUser.AccessPatientsType, (object)medinetUser.AccessPatientsType, replaceByPracnet);
+                    pracnetUser.AccessPatientsType, medinetUser.AccessPatientsType, replaceByPracnet);
                 pracnetUser.AccessPatientsType = (byte)accessPatientsType;
                 medinetUser.AccessPatientsType = (byte)accessPatientsType;
 
@@ -156,7 +156,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
 
                 var domainUserGuid =
                     DatabaseConnectionManagement.MixValue(
-                        (object)pracnetUser.DomainUserGuid, (object)medinetUser.DomainUserGuid, replaceByPracnet);
+                        pracnetUser.DomainUserGuid, medinetUser.DomainUserGuid, replaceByPracnet);
                 pracnetUser.DomainUserGuid = (Guid?)domainUserGuid;
                 medinetUser.DomainUserGuid = (Guid?)domainUserGuid;
 
@@ -394,7 +394,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 LinkingBusinessLayerHelper.UpdateLinkingRecordDatabase(
                     DatabaseConnectionManagement.IsWorkingWithPracnet, storeProc,
                     DatabaseConnectionManagement.PracnetDatabaseHelper, DatabaseConnectionManagement.MedinetDatabaseHelper,
-                    (SqlParameter[])sqlParameters, externalSecurityUserGuidOut);
+                    sqlParameters, externalSecurityUserGuidOut);
 
                 if (externalSecurityUserGuidOut.Value != null)
                 {
