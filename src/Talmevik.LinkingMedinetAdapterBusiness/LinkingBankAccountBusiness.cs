@@ -10,7 +10,7 @@ using Talmevik.LinkingMedinetAdapterUtils;
 namespace Talmevik.LinkingMedinetAdapterBusiness
 {
     /// <summary>
-    /// follow  repository specifications and also struxture.
+    /// The bank account linking business.
     /// </summary>
     public class LinkingBankAccountBusiness : ILinkingBankAccountBusiness
     {

@@ -9,7 +9,7 @@ using Talmevik.LinkingMedinetAdapterUtils;
 namespace Talmevik.LinkingMedinetAdapterBusiness
 {
     /// <summary>
-    /// follow  repository specifications and also struxture.
+    /// The contact address linking business.
     /// </summary>
     public class LinkingContactAddressBusiness : ILinkingContactAddressBusiness
     {

@@ -23,7 +23,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
         #endregion
 
 
-        #region B header Public Function
+        #region Public Function
 
         public static int nCount = 0;
 

@@ -323,7 +323,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
         public void UpdateLinkingSecurityUsers(
             IList<ILinkingSecurityUserView> pracnetUsers, IList<ILinkingSecurityUserView> medinetUsers)
         {
-            // PracnetBatchExecute it for pracnet
+            // batch execute it for pracnet
             if (pracnetUsers != null && pracnetUsers.Any())
             {
                 string sqlUpdateQueryPracnetUser = string.Empty;

@@ -37,7 +37,7 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                     return false;
                 }
 
-                // update usercommon
+                // update user
                 if (medinetUserPatient.UserGuid == null)
                 {
                     var user = DatabaseConnectionManagement.PracnetContext.SecurityUsers.FirstOrDefault(x => x.GUID == pracnetUserPatient.SecurityUserGUID);

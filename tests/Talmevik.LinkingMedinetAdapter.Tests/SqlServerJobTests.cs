@@ -98,7 +98,7 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
             Dictionary<string, object> row = Rows("MedinetClinic", "SELECT * FROM sp_UpdateMedinetLookupValue").Single();
             Assert.Equal(new object[] { "REASON", "Follow-up", Upper(provider), "Visit reason", Upper(created) },
                 new[] { row["Code"], row["Value"], row["ProviderGUID"], row["Description"], row["LinkedCreatedGUID"] });
-            Assert.Equal(0L, TableCount("Medinet", "sp_UpdateMedinetLookupValue")); // MedinetClinicalDatabaseHelper (GAPS §11 #11)
+            Assert.Equal(0L, TableCount("Medinet", "sp_UpdateMedinetLookupValue")); // MedinetClinicalDatabaseHelper
         }
 
         [Fact]
@@ -115,7 +115,7 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
                 Assert.Equal(20, settings.Count);
                 Assert.Equal(new[] { "clinic", "NULL", "True", "smtp.example.com", "587", "Dr O'Brien's clinic", "False", "10" },
                     new[] { "SMSUserName", "SMSPassword", "SMSUseProxy", "EmailServer", "EmailServerPort", "EmailTitle", "EmailUseSSL", "MaxSizeOfAttach" }
-                        .Select(p => settings[p].Value)); // a null setting is stored as the text NULL (GAPS §11 #12)
+                        .Select(p => settings[p].Value)); // a null setting is stored as the text NULL
                 Assert.Equal("kept", settings["EmailServer"].Comment);
             }
             Assert.Empty(Pracnet().PracnetClinics);
