@@ -146,15 +146,15 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
         }
 
         [Fact]
-        public void GetCerts_Psi_ReturnsTheWrittenCertificateFilesAndNothingForAWrongPassword()
+        public void GetCerts_Pfx_ReturnsTheWrittenCertificateFilesAndNothingForAWrongPassword()
         {
-            string psi = Pkcs12(Path.Combine(Folder, "clinic.PSI"), "secret");
+            string pfx = Pkcs12(Path.Combine(Folder, "clinic.pfx"), "secret");
             LinkingReferralNetConfigBusiness business = new LinkingReferralNetConfigBusiness();
 
-            string written = Assert.Single(business.GetCerts(psi, "secret"));
+            string written = Assert.Single(business.GetCerts(pfx, "secret"));
             Assert.True(File.Exists(written));
-            Assert.NotEqual(psi, written);
-            Assert.Empty(business.GetCerts(psi, "wrong"));
+            Assert.NotEqual(pfx, written);
+            Assert.Empty(business.GetCerts(pfx, "wrong"));
         }
 
         [Theory]
