@@ -100,9 +100,9 @@ namespace Talmevik.LinkingMedinetAdapterBusiness
                 string extension = Path.GetExtension(fileName).ToUpper();
                 switch (extension)
                 {
-                    case ".PFX":
+                    case ".PSI":
                         return CertificateGenerator.BouncyCastleCertificate.
-                            GetCertFromPFX(fileName, X509ContentType.Pfx, password);
+                            GetCertFromPSI(fileName, X509ContentType.Pfx, password);
                     case ".P12":
                         string certFileName = fileName.ToLower().Replace(".p12", ".cer");
                         CertificateGenerator.BouncyCastleCertificate.ConvertP12ToCer(fileName, password, certFileName);

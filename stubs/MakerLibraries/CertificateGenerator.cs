@@ -8,7 +8,7 @@ namespace CertificateGenerator
 {
     public static class BouncyCastleCertificate
     {
-        public static List<string> GetCertFromPFX(string fileName, X509ContentType contentType, string password)
+        public static List<string> GetCertFromPSI(string fileName, X509ContentType contentType, string password)
         {
             X509Certificate2Collection certificates = X509CertificateLoader.LoadPkcs12CollectionFromFile(fileName, password, X509KeyStorageFlags.Exportable);
             string extension = contentType == X509ContentType.Cert ? ".cer" : ".pfx";

@@ -146,15 +146,15 @@ namespace Talmevik.LinkingMedinetAdapter.Tests
         }
 
         [Fact]
-        public void GetCerts_Pfx_ReturnsTheWrittenCertificateFilesAndNothingForAWrongPassword()
+        public void GetCerts_Psi_ReturnsTheWrittenCertificateFilesAndNothingForAWrongPassword()
         {
-            string pfx = Pkcs12(Path.Combine(Folder, "clinic.pfx"), "secret");
+            string psi = Pkcs12(Path.Combine(Folder, "clinic.PSI"), "secret");
             LinkingReferralNetConfigBusiness business = new LinkingReferralNetConfigBusiness();
 
-            string written = Assert.Single(business.GetCerts(pfx, "secret"));
+            string written = Assert.Single(business.GetCerts(psi, "secret"));
             Assert.True(File.Exists(written));
-            Assert.NotEqual(pfx, written);
-            Assert.Empty(business.GetCerts(pfx, "wrong"));
+            Assert.NotEqual(psi, written);
+            Assert.Empty(business.GetCerts(psi, "wrong"));
         }
 
         [Theory]
